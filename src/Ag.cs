@@ -173,6 +173,7 @@ public static class Ag
         m.RecalculateTangents(); m.RecalculateBounds(); return m;
     }
 
+    public static GameObject Nesne(string ad, Mesh m, Material mat, Transform ebeveyn) => Nesne(ad, m, mat, ebeveyn, Vector3.zero, Quaternion.identity);
     public static GameObject Nesne(string ad, Mesh m, Material mat, Transform ebeveyn, Vector3 konum, Quaternion don, bool golge = true)
     {
         GameObject g = new GameObject(ad); g.transform.SetParent(ebeveyn, false);

@@ -96,7 +96,7 @@ public static class Dokular {
     }
 
     /// <summary>Gürültüyle bozulmuş yumuşak duman lekesi.</summary>
-    public static Texture2D Buhar(int boy) {
+    public static Texture2D Buhar(int boy = 64) {
         var t = Yeni(boy, boy, "Buhar");
         var px = new Color32[boy * boy];
         for (int j = 0; j < boy; j++)

@@ -405,7 +405,8 @@ public static class Gorunum
     }
 
     /// <summary>Yeni bir GameObject'e tıklamayı yakalamayan bir Image ekler ve ebeveynine bağlar.</summary>
-    public static Image Resim(Transform ebeveyn, string ad, Sprite s, Color renk, bool dilimli)
+    public static Image Resim(Transform ebeveyn, string ad, Sprite s) => Resim(ebeveyn, ad, s, Color.white);
+    public static Image Resim(Transform ebeveyn, string ad, Sprite s, Color renk, bool dilimli = false)
     {
         var img = new GameObject(ad).AddComponent<Image>();
         img.transform.SetParent(ebeveyn, false);

@@ -1,5 +1,5 @@
 public enum Alet { Kurek, Itici, Ufleyici, Altin, Oyuncak }
-public enum Hediye { KarYagdir, Cig, Kartopu, IsiklarSondu, Tuz, HavaiFisek, Yukselt, Boz, HizX2, KarFirtinasi, SicakRuzgar, Yavaslat, BegeniKar, TakipErit }
+public enum Hediye { KarYagdir, Cig, Kartopu, IsiklarSondu, Tuz, HavaiFisek, Yukselt, Boz, HizX2, KarFirtinasi, SicakRuzgar, Yavaslat, BegeniKar, TakipErit, AltinMadalya, GumusMadalya }
 
 // Oyunun adı tek yerde.
 public static class OyunAdi

@@ -1,0 +1,96 @@
+// Unity stand-in: audio components. No sound is produced. An AudioSource keeps a play position that advances with
+// unscaled time (times |pitch|) while AudioListener.pause is off (or ignoreListenerPause is set), so isPlaying ends
+// after the clip's length unless it loops. Output/spectrum data are zeros.
+namespace UnityEngine
+{
+    public class AudioSource : Behaviour
+    {
+        bool caliyor, duraklatildi;
+        double konum;           // klip içindeki saniye
+        float son;              // son ilerletmedeki Time.unscaledTime
+
+        // Son PlayOneShot: klip, ses ölçeği ve kaç kez çağrıldığı (testler için).
+        internal AudioClip sonTekKlip;
+        internal float sonTekOlcek;
+        internal int tekSayisi;
+
+        float ses = 1f;
+        public AudioClip clip { get; set; }
+        public float volume { get => ses; set => ses = Mathf.Clamp01(value); }
+        public float pitch { get; set; } = 1f;
+        public bool loop { get; set; }
+        public bool playOnAwake { get; set; } = true;
+        public float spatialBlend { get; set; }
+        public bool ignoreListenerPause { get; set; }
+
+        public bool isPlaying { get { Ilerle(); return caliyor && !duraklatildi; } }
+        public float time
+        {
+            get { Ilerle(); return (float)konum; }
+            set { Ilerle(); konum = Mathf.Max(0f, value); }
+        }
+
+        public void Play()
+        {
+            Ilerle();
+            caliyor = clip != null;
+            duraklatildi = false;
+            konum = 0;
+        }
+        public void Stop() { Ilerle(); caliyor = duraklatildi = false; konum = 0; }
+        public void Pause() { Ilerle(); duraklatildi = true; }
+        public void UnPause() { Ilerle(); duraklatildi = false; }
+
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            sonTekKlip = clip;
+            sonTekOlcek = volumeScale;
+            tekSayisi++;
+        }
+
+        public void GetOutputData(float[] samples, int channel) => System.Array.Clear(samples, 0, samples.Length);
+
+        // Konumu son çağrıdan bu yana geçen gerçek zaman kadar ilerletir.
+        internal void Ilerle()
+        {
+            float simdi = Time.unscaledTime, dt = simdi - son;
+            son = simdi;
+            if (!caliyor || duraklatildi || clip == null || (AudioListener.pause && !ignoreListenerPause)) return;
+            konum += dt * Mathf.Abs(pitch);
+            float L = clip.length;
+            if (L <= 0f) { caliyor = false; konum = 0; }
+            else if (konum >= L)
+            {
+                if (loop) konum %= L;
+                else { caliyor = false; konum = 0; }
+            }
+        }
+    }
+
+    public class AudioListener : Behaviour
+    {
+        static bool durdu;
+        public static float volume { get; set; } = 1f;
+
+        // Değişmeden önce her kaynak o ana dek ilerletilir, böylece duraklama süresi sayılmaz.
+        public static bool pause
+        {
+            get => durdu;
+            set
+            {
+                foreach (var g in Oynatici.nesneler.ToArray())
+                    foreach (var c in g.bilesenler) if (c is AudioSource s && !s.yok) s.Ilerle();
+                durdu = value;
+            }
+        }
+
+        public static void GetOutputData(float[] samples, int channel) => System.Array.Clear(samples, 0, samples.Length);
+    }
+
+    public static class AudioSettings
+    {
+        public static int outputSampleRate => 48000;
+        public static double dspTime => Time.realtimeSinceStartup;
+    }
+}
