@@ -41,6 +41,8 @@ public class Oyun : MonoBehaviour
     public double kgM3;
 
     double kalanKg, oncekiKg, hizKg;
+    /// <summary>Sayaçtaki kalan kar.</summary>
+    public double KalanKg => kalanKg;
 
     // Yürüme
     const float YURUME = 2.4f;      // m/s, alet hız çarpanından önce
@@ -153,6 +155,8 @@ public class Oyun : MonoBehaviour
         ui.Zafer(V.zafer, V.tur);
         StartCoroutine(sahne.YansimalariCek(IsikAyarla));
         basladi = kurBasladi;
+        // Yeniden kurma bayrakları bir kez kullanılır.
+        kurMenuAcik = true; kurBasladi = false; kurWin = 0;
         Gunluk.Yaz("Oyun kuruldu: kar " + Arayuz.Kg(kalanKg) + ", katman " + Arayuz.Kg(V.katmanKg) + ", " + kgM3.ToString("0.0", CultureInfo.InvariantCulture) + " kg/m3, isik " + sahne.isik);
     }
 
@@ -334,20 +338,23 @@ public class Oyun : MonoBehaviour
         if (demo && Oynaniyor) DemoIzleyici.Kare(dt);
         Tuslar();
 
-        bool sur = Oynaniyor || zorlaSur;
-        if (sur) Sur(dt);
+        // Pist yeniden dolarken oyuncu ve alet bekler; alet çalışsa pist hiç dolmazdı.
+        bool oyunda = Oynaniyor || zorlaSur;
+        if (oyunda && !YenidenDoluyor) Sur(dt);
         else
         {
             hizBuyukluk = 0f;
-            sonGirdi = Time.unscaledTime;
+            if (!oyunda) sonGirdi = Time.unscaledTime;
         }
-        bool yuruyor = hizBuyukluk > 0.1f;
-        long birim = itici.Kare(dt, oyuncu, yon, hizBuyukluk, yuruyor, pist);
-        if (sur && birim > 0)
+        if (!YenidenDoluyor)
         {
-            double kg = birim * pist.HucreHacim * kgM3;
-            KarAzalt(kg);
-            sayiBirikim += kg;
+            long birim = itici.Kare(dt, oyuncu, yon, hizBuyukluk, hizBuyukluk > 0.1f, pist);
+            if (oyunda && birim > 0)
+            {
+                double kg = birim * pist.HucreHacim * kgM3;
+                KarAzalt(kg);
+                sayiBirikim += kg;
+            }
         }
         if (itici.pofOldu) sarsGuc = Mathf.Max(sarsGuc, 0.15f);
         SayiKare(dt);
@@ -363,7 +370,6 @@ public class Oyun : MonoBehaviour
         YeniYilKare();
 
         pist.yerlesMerkez = oyuncu;
-        pist.Koruma(oyuncu, itici.Merkez, 0.9f);
         KameraKare(dt);
         pist.AyrintiGuncelle(sahne.kam.transform.position);
         fx.Kare(dt);
@@ -495,6 +501,7 @@ public class Oyun : MonoBehaviour
             if (pist.DolumBitti)
             {
                 YenidenDoluyor = false;
+                itici.AlanAc(pist, oyuncu, yon);
                 Gunluk.Yaz("Pist doldu");
             }
         }

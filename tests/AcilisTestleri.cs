@@ -17,8 +17,8 @@ public class AcilisTestleri
         Assert.False(o.Oynaniyor);
         Assert.Contains(o.GetComponentsInChildren<Text>(), t => t.text == "BAŞLA");
         Assert.True(File.Exists(Ayarlar.Yol));
+        Assert.Contains("---- acilis", Motor.TumGunluk);
         var g = Motor.Gunluk;
-        Assert.Contains("---- acilis", g);
         Assert.Contains("Pencere: otomatik ->", g);
         Assert.Contains("Oyun kuruldu", g);
     }

@@ -17,6 +17,7 @@ static class Motor
     {
         Hazirla();
         Oynatici.Sifirla();
+        gunlukBas = File.Exists(GunlukYolu) ? new FileInfo(GunlukYolu).Length : 0;
         if (ayarJson != null) File.WriteAllText(Ayarlar.Yol, ayarJson);
         else File.Delete(Ayarlar.Yol);
         Ayarlar.Yukle();
@@ -50,7 +51,19 @@ static class Motor
         return kosul();
     }
 
-    public static string Gunluk => File.ReadAllText(Path.Combine(Klasor, "Gunluk", "gunluk.txt"));
+    static string GunlukYolu => Path.Combine(Klasor, "Gunluk", "gunluk.txt");
+    static long gunlukBas;
+    /// <summary>Bu testin oyununun günlüğü; TumGunluk süreç boyunca yazılanın hepsi.</summary>
+    public static string Gunluk
+    {
+        get
+        {
+            var b = File.ReadAllBytes(GunlukYolu);
+            long bas = b.Length >= gunlukBas ? gunlukBas : 0;
+            return System.Text.Encoding.UTF8.GetString(b, (int)bas, (int)(b.Length - bas));
+        }
+    }
+    public static string TumGunluk => File.ReadAllText(GunlukYolu);
 
     /// <summary>Etkin bir düğmeye, yazısıyla basar.</summary>
     public static void Dugme(string yazi)
@@ -58,6 +71,16 @@ static class Motor
         var t = Oyun.O.GetComponentsInChildren<Text>()
             .First(x => x.text == yazi && x.transform.parent.GetComponent<Button>() != null);
         t.transform.parent.GetComponent<Button>().onClick.Invoke();
+    }
+
+    /// <summary>Bağlantısız (yerel demo izleyicileri olmadan) kurup menüden başlatır.</summary>
+    public static Oyun Oyunda(string ayarJson = null)
+    {
+        var o = YeniOyun(ayarJson);
+        UnityEngine.Object.DestroyImmediate(Baglanti.I.gameObject);
+        Dugme("BAŞLA");
+        Kare(2);
+        return o;
     }
 
     /// <summary>Menüden oyunu başlatır.</summary>
