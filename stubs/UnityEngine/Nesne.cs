@@ -1010,6 +1010,8 @@ namespace UnityEngine
             nesneler.Clear(); silinecek.Clear(); gecikmeli.Clear(); korutinler.Clear(); baslayacak.Clear();
             cikisIstendi = false;
             Time.timeScale = 1f; Time.captureFramerate = 0;
+            AudioListener.pause = false;
+            UnityEngine.InputSystem.GirdiSaati.Sifirla();
         }
     }
 }
