@@ -322,6 +322,8 @@ public class HediyePenceresi : MonoBehaviour
                     // startup.
                     if (d > sonSinyal) { if (sonSinyal != default) gosterT = GORUNME; sonSinyal = d; }
                 }
+                // Açılışta dosya yoksa taban boştur: oyunun ilk yazdığı sinyal de gösterir.
+                else if (sonSinyal == default) sonSinyal = DateTime.MinValue.AddTicks(1);
             }
             catch (Exception) { }
         }

@@ -30,16 +30,16 @@ public class HediyeTestleri
     [Fact]
     public void Eriten_hediyeler_tam_kendi_kilosu_kadar_eritir()
     {
-        var o = Motor.Oyunda();
+        // Oyun başlamadan alet küreneni saymaz: sayaçtaki düşüş yalnız erimedir.
+        var o = Motor.YeniOyun();
         var V = Ayarlar.V;
 
-        foreach (var (ad, kg) in new[] { ("Ice Cream Cone", V.tuzKg), ("G.O.A.T. Busker", V.sicakRuzgarKg), ("Confetti", V.havaiFisekKg) })
+        foreach (var (h, kg) in new[] { (Hediye.Tuz, V.tuzKg), (Hediye.SicakRuzgar, V.sicakRuzgarKg), (Hediye.HavaiFisek, V.havaiFisekKg), (Hediye.TakipErit, V.takipKg) })
         {
             double once = o.KalanKg;
-            Gelsin(ad);
-            Assert.True(Motor.Bekle(() => Motor.Gunluk.Contains("elif: " + Arayuz.Kg(kg) + " kar eridi"), 20f), ad);
-            // Duran alet, yerleşen karın kenarını kürerken sayaç saniyede birkaç on kilo da düşer.
-            Assert.InRange(once - o.KalanKg, kg, kg + 1500);
+            o.HediyeUygula(h, "elif", "", true);
+            Assert.True(Motor.Bekle(() => Motor.Gunluk.Contains("elif: " + Arayuz.Kg(kg) + " kar eridi"), 20f), h.ToString());
+            Assert.Equal(once - kg, o.KalanKg, 3);
         }
     }
 

@@ -21,7 +21,8 @@ static class Program
         Oynatici.Kur(AppContext.BaseDirectory);
         Console.CancelKeyPress += (s, e) => { e.Cancel = true; Application.Quit(); };
         Oynatici.Baslat(Assembly.Load("Assembly-CSharp"));
-        if (!Console.IsInputRedirected)
+        // Hediye listesi penceresi tuş almaz: aynı terminaldeki oyunun tuşlarını çalmasın.
+        if (!Console.IsInputRedirected && Array.IndexOf(Environment.GetCommandLineArgs(), "-hediyeListesi") < 0)
             new Thread(Oku) { IsBackground = true }.Start();
         Oynatici.Calistir(Tuslar);
         return 0;
