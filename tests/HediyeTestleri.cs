@@ -126,7 +126,8 @@ public class HediyeTestleri
     public void Yerel_demo_oyun_basladiktan_sonra_hediye_uretir()
     {
         var o = Motor.Baslamis();
-        Assert.True(Motor.Bekle(() => Baglanti.I.YerelDemo && Motor.Gunluk.Contains("Etki: "), 20f));
+        Assert.True(Motor.GercekBekle(() => Baglanti.I.YerelDemo, 20f));
+        Assert.True(Motor.Bekle(() => Motor.Gunluk.Contains("Etki: "), 20f));
 
         // Oyunun kendi demosu: bağlantı olmadan da izleyiciler gelir.
         Motor.Oyunda("{\"ayarSurumu\": 13, \"demo\": true}");

@@ -54,6 +54,22 @@ static class Motor
     static string GunlukYolu => Path.Combine(Klasor, "Gunluk", "gunluk.txt");
     static long gunlukBas;
     /// <summary>Bu testin oyununun günlüğü; TumGunluk süreç boyunca yazılanın hepsi.</summary>
+    /// <summary>Dosya ve ağ işleri beklenirken kareler gerçek zamanla ilerler (en çok saniye kadar).</summary>
+    public static bool GercekBekle(Func<bool> kosul, float saniye)
+    {
+        var saat = System.Diagnostics.Stopwatch.StartNew();
+        double once = 0;
+        while (!kosul())
+        {
+            if (saat.Elapsed.TotalSeconds > saniye) return false;
+            System.Threading.Thread.Sleep(5);
+            double simdi = saat.Elapsed.TotalSeconds;
+            Oynatici.Kare((float)(simdi - once));
+            once = simdi;
+        }
+        return true;
+    }
+
     public static string Gunluk
     {
         get

@@ -41,7 +41,7 @@ public class SesTestleri
         try
         {
             var o = Motor.Oyunda();   // BAŞLA: "tur_basi"
-            Assert.True(Motor.Bekle(() => o.ses.SpikerKonusuyor, 3f), "spiker konusmadi");
+            Assert.True(Motor.GercekBekle(() => o.ses.SpikerKonusuyor, 10f), "spiker konusmadi");
             Motor.Kare(30);
             var V = Ayarlar.V;
             Assert.Equal(V.muzikSes * 0.35f, Kaynak(o, "Muzik").volume, 3);

@@ -44,8 +44,6 @@ namespace UnityEngine.Networking
         public long responseCode => bitti ? kod : 0;
         public string error => bitti ? hata : null;
 
-        public void SetRequestHeader(string name, string value) => istekBaslik[name] = value;
-
         public string GetResponseHeader(string name)
         {
             if (!bitti || yanitBaslik == null) return null;
@@ -162,8 +160,6 @@ namespace UnityEngine.Networking
     {
         internal volatile byte[] Veri;
 
-        public byte[] data => Veri;
-
         public string text
         {
             get
@@ -192,7 +188,6 @@ namespace UnityEngine.Networking
         ImageResult cozulen;
         Texture2D doku;
 
-        public DownloadHandlerTexture() : this(true) { }
         public DownloadHandlerTexture(bool readable) { okunur = readable; }
 
         internal override string Isle(byte[] veri)

@@ -32,10 +32,8 @@ namespace UnityEngine
             set { while (alt.Count < value) alt.Add(new int[0]); if (value >= 0 && alt.Count > value) alt.RemoveRange(value, alt.Count - value); }
         }
 
-        public Vector3[] vertices { get => (Vector3[])kose.Clone(); set => kose = Kopya(value); }
         public Vector3[] normals { get => (Vector3[])normal.Clone(); set => normal = Kopya(value); }
         public Color[] colors { get => (Color[])renk.Clone(); set => renk = Kopya(value); }
-        public Vector2[] uv { get => uvKanal[0] == null ? new Vector2[0] : (Vector2[])uvKanal[0].Clone(); set => uvKanal[0] = Kopya(value); }
         public int[] triangles
         {
             get { var l = new List<int>(); foreach (var t in alt) l.AddRange(t); return l.ToArray(); }
@@ -160,9 +158,6 @@ namespace UnityEngine
         public static void SetGlobalVectorArray(string ad, Vector4[] v) => genel[ad] = v.Clone();
         public static void SetGlobalTexture(string ad, Texture v) => genel[ad] = v;
         public static float GetGlobalFloat(string ad) => genel.TryGetValue(ad, out var o) && o is float f ? f : 0f;
-        public static Vector4 GetGlobalVector(string ad) => genel.TryGetValue(ad, out var o) && o is Vector4 v ? v : default;
-        public static Vector4[] GetGlobalVectorArray(string ad) => genel.TryGetValue(ad, out var o) && o is Vector4[] v ? (Vector4[])v.Clone() : null;
-        public static Texture GetGlobalTexture(string ad) => genel.TryGetValue(ad, out var o) ? o as Texture : null;
     }
 
     public class Material : Object
@@ -185,17 +180,10 @@ namespace UnityEngine
             dokular = new Dictionary<string, Texture>(m.dokular);
         }
 
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-
         public void SetFloat(string ad, float v) => sayilar[ad] = v;
-        public float GetFloat(string ad) => sayilar.TryGetValue(ad, out var v) ? v : 0f;
         public void SetColor(string ad, Color v) => renkler[ad] = v;
-        public Color GetColor(string ad) => renkler.TryGetValue(ad, out var v) ? v : default;
         public void SetVector(string ad, Vector4 v) => vektorler[ad] = v;
-        public Vector4 GetVector(string ad) => vektorler.TryGetValue(ad, out var v) ? v : default;
         public void SetTexture(string ad, Texture v) => dokular[ad] = v;
-        public Texture GetTexture(string ad) => dokular.TryGetValue(ad, out var v) ? v : null;
 
         internal override Object Kopyala() => new Material(this);
     }
@@ -206,7 +194,6 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Rect textureRect => rect;
         public Vector2 pivot { get; private set; }         // Unity'deki gibi piksel cinsinden
         public float pixelsPerUnit { get; private set; }
         public Vector4 border { get; private set; }         // sol, alt, sağ, üst
@@ -230,7 +217,6 @@ namespace UnityEngine
     // Yazı tipi: yalnız ad; glif bilgisi yok (GetCharacterInfo false döner, oyun yedek ölçüye geçer).
     public class Font : Object
     {
-        public Font() { }
         public Font(string name) { this.name = name; }
 
         // Sistem yazı tipi listesi boş: oyun son seçeneği ("Arial") ister, o da bir ad tutucudur.
@@ -249,7 +235,6 @@ namespace UnityEngine
     {
         Material[] malzemeler = new Material[0];
 
-        public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
@@ -291,8 +276,8 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
     }
 
-    public enum LightType { Spot, Directional, Point, Area }
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightType { Directional, Point }
+    public enum LightShadows { None, Soft }
 
     public class Light : Behaviour
     {
@@ -306,7 +291,7 @@ namespace UnityEngine
         public float shadowNormalBias { get; set; } = .4f;
     }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
     public class Camera : Behaviour
     {
@@ -338,26 +323,6 @@ namespace UnityEngine
             set => izdusum = value;
         }
 
-        // Ana kamera: "MainCamera" etiketli ilk etkin kamera, yoksa oluşturma sırasıyla ilk etkin kamera.
-        public static Camera main
-        {
-            get
-            {
-                Camera ilk = null;
-                foreach (var g in Oynatici.nesneler)
-                    if (g.activeInHierarchy)
-                        foreach (var c in g.bilesenler)
-                            if (c is Camera k && k.enabled && !k.yok)
-                            {
-                                if (g.tag == "MainCamera") return k;
-                                if (ilk == null) ilk = k;
-                            }
-                return ilk;
-            }
-        }
-
-        public void Render() { }
-
         // Kamera uzayı: transform'un +Z'sine bakar; ölçek yok sayılır.
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
@@ -383,10 +348,7 @@ namespace UnityEngine
 
         public Vector3 ViewportToScreenPoint(Vector3 v)
             => new Vector3(rect.x * EkranG + v.x * pixelWidth, rect.y * EkranY + v.y * pixelHeight, v.z);
-        public Vector3 ScreenToViewportPoint(Vector3 s)
-            => new Vector3((s.x - rect.x * EkranG) / pixelWidth, (s.y - rect.y * EkranY) / pixelHeight, s.z);
         public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
-        public Vector3 ScreenToWorldPoint(Vector3 s) => ViewportToWorldPoint(ScreenToViewportPoint(s));
 
         // Işın yakın düzlemden başlar.
         public Ray ViewportPointToRay(Vector3 v)
@@ -395,7 +357,6 @@ namespace UnityEngine
             Vector3 b = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane + 1f));
             return new Ray(a, (b - a).normalized);
         }
-        public Ray ScreenPointToRay(Vector3 s) => ViewportPointToRay(ScreenToViewportPoint(s));
     }
 
     public class ReflectionProbe : Behaviour
@@ -419,8 +380,8 @@ namespace UnityEngine
         public bool IsFinishedRendering(int renderId) => true;
     }
 
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, DefaultHDR = 9 }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
+    public enum RenderTextureFormat { ARGB32 = 0, ARGBHalf = 2, Default = 7 }
+    public enum RenderTextureReadWrite { Default, sRGB }
 
     // Çizim hedefi: boyut, ayarlar ve Blit'in yazdığı pikseller (satır 0 altta); Texture2D.ReadPixels buradan okur.
     public class RenderTexture : Texture
@@ -442,7 +403,6 @@ namespace UnityEngine
         }
 
         public bool Create() => true;
-        public void Release() { }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0,
             RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default)
@@ -518,7 +478,7 @@ namespace UnityEngine
         public static Texture2D CaptureScreenshotAsTexture() => new Texture2D(Screen.width, Screen.height, TextureFormat.RGBA32, false);
     }
 
-    public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
+    public enum FogMode { Exponential = 2, ExponentialSquared = 3 }
 
     public static class RenderSettings
     {
@@ -549,15 +509,15 @@ namespace UnityEngine
 namespace UnityEngine.Rendering
 {
     public enum IndexFormat { UInt16, UInt32 }
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum ReflectionProbeUsage { Off, BlendProbes, BlendProbesAndSkybox, Simple }
-    public enum ReflectionProbeMode { Baked, Realtime, Custom }
-    public enum ReflectionProbeRefreshMode { OnAwake, EveryFrame, ViaScripting }
-    public enum ReflectionProbeTimeSlicingMode { AllFacesAtOnce, IndividualFaces, NoTimeSlicing }
-    public enum ReflectionProbeClearFlags { Skybox = 1, SolidColor = 2 }
-    public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
+    public enum ShadowCastingMode { Off, On }
+    public enum ReflectionProbeUsage { Off, BlendProbes }
+    public enum ReflectionProbeMode { Baked, Realtime }
+    public enum ReflectionProbeRefreshMode { OnAwake, ViaScripting }
+    public enum ReflectionProbeTimeSlicingMode { AllFacesAtOnce, NoTimeSlicing }
+    public enum ReflectionProbeClearFlags { Skybox = 1 }
+    public enum AmbientMode { Skybox = 0, Trilight = 1 }
     public enum DefaultReflectionMode { Skybox, Custom }
-    public enum TextureDimension { Unknown = -1, None = 0, Any = 1, Tex2D = 2, Tex3D = 3, Cube = 4, Tex2DArray = 5, CubeArray = 6 }
+    public enum TextureDimension { Tex2D = 2, Cube = 4 }
 
     // Son işleme: yalnız ayar tutucular; hiçbir şey uygulanmaz.
     public abstract class VolumeParameter
@@ -578,8 +538,6 @@ namespace UnityEngine.Rendering
 
     public class VolumeComponent : ScriptableObject
     {
-        public bool active = true;
-
         // Add<T>(overrides) ile çağrılır: bileşenin bütün parametrelerinin geçersiz kılma durumu.
         public void SetAllOverridesTo(bool state)
         {
@@ -600,29 +558,20 @@ namespace UnityEngine.Rendering
             components.Add(c);
             return c;
         }
-
-        public bool TryGet<T>(out T component) where T : VolumeComponent
-        {
-            foreach (var c in components) if (c is T t) { component = t; return true; }
-            component = null;
-            return false;
-        }
     }
 
     public class Volume : MonoBehaviour
     {
         public bool isGlobal = true;
         public float priority;
-        public float weight = 1f;
         public VolumeProfile sharedProfile;
-        public VolumeProfile profile { get => sharedProfile; set => sharedProfile = value; }
     }
 }
 
 namespace UnityEngine.Rendering.Universal
 {
-    public enum AntialiasingMode { None, FastApproximateAntialiasing, SubpixelMorphologicalAntiAliasing, TemporalAntiAliasing }
-    public enum TonemappingMode { None, Neutral, ACES, Custom }
+    public enum AntialiasingMode { None }
+    public enum TonemappingMode { None, ACES }
 
     public class TonemappingModeParameter : VolumeParameter<TonemappingMode>
     {

@@ -1,6 +1,6 @@
 // Unity stand-in: the input system (Keyboard, Mouse, their controls, the UI input module).
 // The state is set from outside: the host (terminal keys) and tests call Bas/Birak/Kaydir/TusBas/TusBirak.
-// A press or release made between two frames shows as wasPressedThisFrame/wasReleasedThisFrame during
+// A press made between two frames shows as wasPressedThisFrame during
 // exactly the next frame; the per-frame flags and the mouse delta are cleared at Oynatici.KareSonu.
 using System.Collections.Generic;
 using UnityEngine.InputSystem.Controls;
@@ -10,15 +10,11 @@ namespace UnityEngine.InputSystem
     public enum Key
     {
         None,
-        Space, Enter, Tab, Backquote, Quote, Semicolon, Comma, Period, Slash, Backslash,
-        LeftBracket, RightBracket, Minus, Equals,
+        Space, Enter,
         A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
         Digit1, Digit2, Digit3, Digit4, Digit5, Digit6, Digit7, Digit8, Digit9, Digit0,
-        LeftShift, RightShift, LeftAlt, RightAlt, LeftCtrl, RightCtrl,
         Escape, LeftArrow, RightArrow, UpArrow, DownArrow,
-        Backspace, PageDown, PageUp, Home, End, Insert, Delete,
         NumpadEnter,
-        F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
     }
 
     // Cihazların kare sonu temizliği; ilk kullanımda bir kez KareSonu'na abone olur.
@@ -47,7 +43,6 @@ namespace UnityEngine.InputSystem
         public static Keyboard current => simdiki ??= new Keyboard();
 
         readonly KeyControl[] tuslar;
-        readonly ButtonControl shift = new ButtonControl();
         readonly ButtonControl herhangi = new ButtonControl();
         int basiliSayisi;
 
@@ -67,34 +62,24 @@ namespace UnityEngine.InputSystem
             if (k == Key.None || tuslar[(int)k].isPressed) return;
             tuslar[(int)k].Degis(true);
             if (++basiliSayisi == 1) herhangi.Degis(true);
-            Ortak(k);
         }
 
-        /// <summary>Tuşu bırakır (test/host): sonraki karede wasReleasedThisFrame.</summary>
+        /// <summary>Tuşu bırakır (test/host).</summary>
         public void Birak(Key k)
         {
             if (k == Key.None || !tuslar[(int)k].isPressed) return;
             tuslar[(int)k].Degis(false);
             if (--basiliSayisi == 0) herhangi.Degis(false);
-            Ortak(k);
-        }
-
-        // shiftKey: sol ya da sağ Shift basılıyken basılı.
-        void Ortak(Key k)
-        {
-            if (k == Key.LeftShift || k == Key.RightShift) shift.Degis(this[Key.LeftShift].isPressed || this[Key.RightShift].isPressed);
         }
 
         void KareSonu()
         {
             foreach (var t in tuslar) t.KareSonu();
-            shift.KareSonu(); herhangi.KareSonu();
+            herhangi.KareSonu();
         }
 
         public ButtonControl anyKey => herhangi;
-        public ButtonControl shiftKey => shift;
 
-        public KeyControl spaceKey => this[Key.Space];
         public KeyControl enterKey => this[Key.Enter];
         public KeyControl numpadEnterKey => this[Key.NumpadEnter];
         public KeyControl escapeKey => this[Key.Escape];
@@ -102,25 +87,12 @@ namespace UnityEngine.InputSystem
         public KeyControl downArrowKey => this[Key.DownArrow];
         public KeyControl leftArrowKey => this[Key.LeftArrow];
         public KeyControl rightArrowKey => this[Key.RightArrow];
-        public KeyControl leftShiftKey => this[Key.LeftShift];
-        public KeyControl rightShiftKey => this[Key.RightShift];
 
         public KeyControl aKey => this[Key.A];
         public KeyControl dKey => this[Key.D];
         public KeyControl hKey => this[Key.H];
         public KeyControl sKey => this[Key.S];
         public KeyControl wKey => this[Key.W];
-
-        public KeyControl digit0Key => this[Key.Digit0];
-        public KeyControl digit1Key => this[Key.Digit1];
-        public KeyControl digit2Key => this[Key.Digit2];
-        public KeyControl digit3Key => this[Key.Digit3];
-        public KeyControl digit4Key => this[Key.Digit4];
-        public KeyControl digit5Key => this[Key.Digit5];
-        public KeyControl digit6Key => this[Key.Digit6];
-        public KeyControl digit7Key => this[Key.Digit7];
-        public KeyControl digit8Key => this[Key.Digit8];
-        public KeyControl digit9Key => this[Key.Digit9];
 
     }
 
@@ -165,22 +137,20 @@ namespace UnityEngine.InputSystem.Controls
 {
     public class ButtonControl
     {
-        bool basili, basildi, birakildi;
+        bool basili, basildi;
 
         public bool isPressed => basili;
         public bool wasPressedThisFrame => basildi;
-        public bool wasReleasedThisFrame => birakildi;
-        public float ReadValue() => basili ? 1f : 0f;
 
         // Durum değişince bu karenin bayrağını koyar.
         internal void Degis(bool bas)
         {
             if (bas == basili) return;
             basili = bas;
-            if (bas) basildi = true; else birakildi = true;
+            if (bas) basildi = true;
         }
 
-        internal void KareSonu() { basildi = birakildi = false; }
+        internal void KareSonu() { basildi = false; }
     }
 
     public class KeyControl : ButtonControl

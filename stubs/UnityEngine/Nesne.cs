@@ -17,7 +17,6 @@ namespace UnityEngine
         int kimlik = ++sayac;
 
         public virtual string name { get => ad; set => ad = value ?? ""; }
-        public int GetInstanceID() => kimlik;
         public override string ToString() => name + " (" + GetType().FullName + ")";
         public override bool Equals(object o) => o is Object b ? this == b : o == null && yok;
         public override int GetHashCode() => kimlik;
@@ -100,12 +99,7 @@ namespace UnityEngine
         public int layer;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string ad) : this(ad, true) { }
-        public GameObject(string ad, params Type[] turler) : this(ad, true)
-        {
-            foreach (var t in turler) AddComponent(t);
-        }
         internal GameObject(string ad, bool sahne)
         {
             name = ad;
@@ -114,7 +108,6 @@ namespace UnityEngine
             if (sahne) Oynatici.nesneler.Add(this);
         }
 
-        public GameObject gameObject => this;
         public Transform transform => (Transform)bilesenler[0];
         public bool activeSelf => aktif;
         public bool activeInHierarchy => aktif && !yok && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
@@ -154,21 +147,11 @@ namespace UnityEngine
             foreach (var c in bilesenler) if (c is T t && !c.yok) return t;
             return default;
         }
-        public Component GetComponent(Type t)
-        {
-            foreach (var c in bilesenler) if (t.IsInstanceOfType(c) && !c.yok) return c;
-            return null;
-        }
         public T[] GetComponents<T>()
         {
             var l = new List<T>();
             foreach (var c in bilesenler) if (c is T t && !c.yok) l.Add(t);
             return l.ToArray();
-        }
-        public T GetComponentInChildren<T>(bool inactive = false)
-        {
-            var a = GetComponentsInChildren<T>(inactive);
-            return a.Length > 0 ? a[0] : default;
         }
         public T[] GetComponentsInChildren<T>(bool inactive = false)
         {
@@ -227,7 +210,6 @@ namespace UnityEngine
         public GameObject gameObject { get => go; internal set => go = value; }
         public Transform transform => go.transform;
         public override string name { get => go != null ? go.name : base.name; set { if (go != null) go.name = value; else base.name = value; } }
-        public string tag { get => go.tag; set => go.tag = value; }
 
         // Oynatici'nın mesaj yöntemleri
         internal Action awake, onEnable, onDisable, start, update, lateUpdate, onDestroy, onQuit;
@@ -247,11 +229,8 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type t) => go.GetComponent(t);
         public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool inactive = false) => go.GetComponentInChildren<T>(inactive);
         public T[] GetComponentsInChildren<T>(bool inactive = false) => go.GetComponentsInChildren<T>(inactive);
-        public bool CompareTag(string t) => go.tag == t;
     }
 
     public class Behaviour : Component
@@ -281,15 +260,6 @@ namespace UnityEngine
             return k;
         }
         public void StopCoroutine(Coroutine k) { if (k != null) k.bitti = true; }
-        public void StopCoroutine(IEnumerator e)
-        {
-            if (korutinler != null) foreach (var k in korutinler) if (k.kok == e) k.bitti = true;
-        }
-        public void StopAllCoroutines()
-        {
-            if (korutinler != null) foreach (var k in korutinler) k.bitti = true;
-        }
-        public static void print(object m) => Debug.Log(m);
     }
 
     public class Transform : Component, IEnumerable
@@ -314,11 +284,8 @@ namespace UnityEngine
         public virtual Vector3 localPosition { get => yerel; set => yerel = value; }
         public Quaternion localRotation { get => yerelDonus; set => yerelDonus = value; }
         public Vector3 localScale { get => yerelOlcek; set => yerelOlcek = value; }
-        public Vector3 localEulerAngles { get => yerelDonus.eulerAngles; set => yerelDonus = Quaternion.Euler(value); }
 
         public Transform parent { get => ebeveyn; set => SetParent(value, true); }
-        public Transform root => ebeveyn == null ? this : ebeveyn.root;
-        public int childCount => cocuklar.Count;
         public Transform GetChild(int i) => cocuklar[i];
         public IEnumerator GetEnumerator() => cocuklar.ToArray().GetEnumerator();
 
@@ -342,7 +309,6 @@ namespace UnityEngine
             get => ebeveyn == null ? yerelDonus : ebeveyn.rotation * yerelDonus;
             set => yerelDonus = ebeveyn == null ? value : Quaternion.Inverse(ebeveyn.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale
         {
             get
@@ -352,37 +318,18 @@ namespace UnityEngine
             }
         }
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
         public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
         public void SetPositionAndRotation(Vector3 p, Quaternion q) { position = p; rotation = q; }
-        public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
-        public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-        public void Rotate(Vector3 euler, Space uzay)
-        {
-            if (uzay == Space.Self) yerelDonus = yerelDonus * Quaternion.Euler(euler);
-            else rotation = Quaternion.Euler(euler) * rotation;
-        }
         public void Rotate(Vector3 eksen, float aci, Space uzay)
         {
             if (uzay == Space.Self) yerelDonus = yerelDonus * Quaternion.AngleAxis(aci, eksen);
             else rotation = Quaternion.AngleAxis(aci, eksen) * rotation;
         }
-        public void LookAt(Vector3 hedef) => LookAt(hedef, Vector3.up);
-        public void LookAt(Vector3 hedef, Vector3 yukari)
-        {
-            var d = hedef - position;
-            if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d, yukari);
-        }
-        public void LookAt(Transform hedef) => LookAt(hedef.position);
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool dunyaKalsin)
         {
             if (p == ebeveyn) return;
@@ -425,16 +372,12 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void DetachChildren() { foreach (var c in cocuklar.ToArray()) c.SetParent(null, true); }
     }
 
-    public enum Space { World, Self }
+    public enum Space { Self }
 
     public class RectTransform : Transform
     {
-        public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
-
         public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition, sizeDelta = new Vector2(100, 100), pivot = new Vector2(0.5f, 0.5f);
         float z;
@@ -484,12 +427,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 anchoredPosition3D
-        {
-            get => new Vector3(anchoredPosition.x, anchoredPosition.y, z);
-            set { anchoredPosition = new Vector2(value.x, value.y); z = value.z; }
-        }
-
         public Vector2 offsetMin
         {
             get => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
@@ -511,24 +448,6 @@ namespace UnityEngine
                 anchoredPosition += Vector2.Scale(d, pivot);
             }
         }
-
-        public void SetSizeWithCurrentAnchors(Axis eksen, float boy)
-        {
-            var pr = EbeveynRect;
-            int i = (int)eksen;
-            var s = sizeDelta;
-            s[i] = boy - (i == 0 ? pr.width : pr.height) * (anchorMax[i] - anchorMin[i]);
-            sizeDelta = s;
-        }
-
-        public void GetWorldCorners(Vector3[] k)
-        {
-            var r = rect;
-            k[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-            k[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            k[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-            k[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
     }
 
     public class YieldInstruction { }
@@ -536,8 +455,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone => true;
-        public virtual float progress => isDone ? 1f : 0f;
-        public bool allowSceneActivation = true;
     }
 
     public class WaitForSeconds : YieldInstruction
@@ -553,14 +470,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -625,19 +534,16 @@ namespace UnityEngine
         public static float unscaledTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float timeSinceLevelLoad => time;
-        public static float smoothDeltaTime => deltaTime;
         public static float maximumDeltaTime = 0.3333333f;
         public static float timeScale = 1f;
         public static int captureFramerate;
         public static int frameCount { get; internal set; }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning, Log, Exception }
 
     public static class Debug
     {
-        public static void Log(object m) => Yay(m?.ToString() ?? "Null", Yigin(), LogType.Log);
         public static void LogWarning(object m) => Yay(m?.ToString() ?? "Null", Yigin(), LogType.Warning);
         public static void LogError(object m) => Yay(m?.ToString() ?? "Null", Yigin(), LogType.Error);
 
@@ -669,14 +575,10 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
 
         public static string dataPath { get; internal set; } = Path.Combine(AppContext.BaseDirectory, "KarKureme_Data");
-        public static string persistentDataPath => Path.GetDirectoryName(dataPath);
         // PlayerSettings'teki sürüm (bundleVersion)
         public static string version => "1.0.2";
         public static string unityVersion => "6000.0 (yedek)";
-        public static string productName => "KarKureme";
         public static bool isEditor => false;
-        public static bool isPlaying => true;
-        public static bool runInBackground = true;
         public static int targetFrameRate = -1;
         // Tarayıcı yok: açılması istenen son adres tutulur.
         public static string SonAcilanAdres { get; private set; }
@@ -706,10 +608,9 @@ namespace UnityEngine
                 return kimlik = Convert.ToHexString(h).ToLowerInvariant();
             }
         }
-        public static string operatingSystem => Environment.OSVersion.ToString();
     }
 
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
+    public enum FullScreenMode { Windowed }
 
     public struct Resolution
     {
@@ -731,8 +632,6 @@ namespace UnityEngine
         public static int width { get; private set; } = 1080;
         public static int height { get; private set; } = 1920;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
-        public static bool fullScreen => fullScreenMode != FullScreenMode.Windowed;
-        public static float dpi => 96f;
         public static Resolution currentResolution => new Resolution { width = EKRAN_G, height = EKRAN_Y, refreshRate = 60 };
         public static DisplayInfo mainWindowDisplayInfo => new DisplayInfo
         {
@@ -747,7 +646,6 @@ namespace UnityEngine
             width = Math.Max(1, w); height = Math.Max(1, h); fullScreenMode = mod;
             try { pencere_boyut(width, height); } catch (Exception) { }
         }
-        public static void SetResolution(int w, int h, bool tam) => SetResolution(w, h, tam ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed);
     }
 
     public static class Resources
@@ -784,8 +682,6 @@ namespace UnityEngine
         static readonly List<Component> baslayacak = new List<Component>();
         internal static bool cikisIstendi;
         internal static event Action KareSonu;
-
-        public static bool Calisiyor => !cikisIstendi;
 
         // Oyunun klasörü: Application.dataPath bunun altındaki KarKureme_Data olur.
         public static void Kur(string oyunKlasoru)
@@ -1020,6 +916,5 @@ namespace UnityEngine.SceneManagement
 {
     public static class SceneManager
     {
-        public static int sceneCount => 1;
     }
 }

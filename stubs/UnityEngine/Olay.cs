@@ -13,8 +13,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> dinleyiciler = new List<UnityAction>();
         public void AddListener(UnityAction a) { dinleyiciler.Add(a); }
-        public void RemoveListener(UnityAction a) { dinleyiciler.Remove(a); }
-        public void RemoveAllListeners() { dinleyiciler.Clear(); }
         // Çağrı sırasında eklenen/çıkarılan dinleyici bu çağrıyı etkilemez.
         public void Invoke() { foreach (var a in dinleyiciler.ToArray()) a(); }
     }
@@ -23,8 +21,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> dinleyiciler = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> a) { dinleyiciler.Add(a); }
-        public void RemoveListener(UnityAction<T0> a) { dinleyiciler.Remove(a); }
-        public void RemoveAllListeners() { dinleyiciler.Clear(); }
         public void Invoke(T0 arg0) { foreach (var a in dinleyiciler.ToArray()) a(arg0); }
     }
 }
@@ -79,7 +75,6 @@ namespace UnityEngine.EventSystems
 
         public GameObject firstSelectedGameObject;
         public GameObject currentSelectedGameObject => secili ? secili : null;
-        public bool alreadySelecting => seciliyor;
 
         void Awake() { Ekle(); }
         void OnEnable() { Ekle(); }

@@ -1,16 +1,16 @@
 // Unity stand-in: particle systems. Plain holders — modules keep what is set, nothing is simulated or drawn.
-// particleCount is real in a simple way: particles from Emit count until their start lifetime (scaled time) runs out,
+// Particles from Emit are kept until their start lifetime (scaled time) runs out,
 // capped by main.maxParticles; emission-rate particles are not produced.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum ParticleSystemSimulationSpace { Local, World, Custom }
-    public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Circle = 10, Edge = 12 }
+    public enum ParticleSystemSimulationSpace { Local, World }
+    public enum ParticleSystemShapeType { Cone = 4, Box = 5 }
     public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
-    public enum ParticleSystemTrailMode { PerParticle, Ribbon }
-    public enum ParticleSystemCurveMode { Constant, Curve, TwoCurves, TwoConstants }
-    public enum ParticleSystemGradientMode { Color, Gradient, TwoColors, TwoGradients, RandomColor }
+    public enum ParticleSystemTrailMode { PerParticle }
+    public enum ParticleSystemCurveMode { Constant, Curve, TwoConstants }
+    public enum ParticleSystemGradientMode { Color, Gradient }
 
     public class ParticleSystem : Component
     {
@@ -71,13 +71,6 @@ namespace UnityEngine
             oynuyor = ana.playOnAwake;
         }
 
-        public bool isPlaying => oynuyor;
-
-        public int particleCount
-        {
-            get { Temizle(); return olumler.Count; }
-        }
-
         void Temizle() { float t = Time.time; olumler.RemoveAll(o => o <= t); }
 
         public void Play(bool withChildren = true) => oynuyor = true;
@@ -87,8 +80,6 @@ namespace UnityEngine
             oynuyor = false;
             if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) olumler.Clear();
         }
-
-        public void Clear(bool withChildren = true) => olumler.Clear();
 
         public void Emit(EmitParams p, int count)
         {

@@ -1,6 +1,6 @@
 // Unity stand-in: audio components. No sound is produced. An AudioSource keeps a play position that advances with
-// unscaled time (times |pitch|) while AudioListener.pause is off (or ignoreListenerPause is set), so isPlaying ends
-// after the clip's length unless it loops. Output/spectrum data are zeros.
+// unscaled time (times |pitch|) while AudioListener.pause is off (or ignoreListenerPause is set), and stops
+// after the clip's length unless it loops.
 namespace UnityEngine
 {
     public class AudioSource : Behaviour
@@ -23,13 +23,6 @@ namespace UnityEngine
         public float spatialBlend { get; set; }
         public bool ignoreListenerPause { get; set; }
 
-        public bool isPlaying { get { Ilerle(); return caliyor && !duraklatildi; } }
-        public float time
-        {
-            get { Ilerle(); return (float)konum; }
-            set { Ilerle(); konum = Mathf.Max(0f, value); }
-        }
-
         public void Play()
         {
             Ilerle();
@@ -37,19 +30,13 @@ namespace UnityEngine
             duraklatildi = false;
             konum = 0;
         }
-        public void Stop() { Ilerle(); caliyor = duraklatildi = false; konum = 0; }
-        public void Pause() { Ilerle(); duraklatildi = true; }
-        public void UnPause() { Ilerle(); duraklatildi = false; }
 
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {
             sonTekKlip = clip;
             sonTekOlcek = volumeScale;
             tekSayisi++;
         }
-
-        public void GetOutputData(float[] samples, int channel) => System.Array.Clear(samples, 0, samples.Length);
 
         // Konumu son çağrıdan bu yana geçen gerçek zaman kadar ilerletir.
         internal void Ilerle()
@@ -84,13 +71,10 @@ namespace UnityEngine
                 durdu = value;
             }
         }
-
-        public static void GetOutputData(float[] samples, int channel) => System.Array.Clear(samples, 0, samples.Length);
     }
 
     public static class AudioSettings
     {
         public static int outputSampleRate => 48000;
-        public static double dspTime => Time.realtimeSinceStartup;
     }
 }

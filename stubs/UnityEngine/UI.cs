@@ -7,37 +7,22 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+    public enum RenderMode { ScreenSpaceOverlay }
+    public enum TextAnchor { UpperLeft, UpperRight, MiddleLeft, MiddleCenter, MiddleRight }
+    public enum FontStyle { Normal, Bold, BoldAndItalic }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
 
     public struct UIVertex
     {
         public Vector3 position;
-        public Vector3 normal;
-        public Vector4 tangent;
         public Color32 color;
-        public Vector4 uv0, uv1, uv2, uv3;
-
-        public static UIVertex simpleVert = new UIVertex
-        {
-            position = Vector3.zero,
-            normal = new Vector3(0, 0, -1),
-            tangent = new Vector4(1, 0, 0, -1),
-            color = new Color32(255, 255, 255, 255),
-        };
     }
 
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder;
-        public bool overrideSorting;
-        public bool pixelPerfect;
-        public Camera worldCamera;
-        public float planeDistance = 100f;
         internal UnityEngine.UI.CanvasScaler olcekci;
         float olcek = 1f;
 
@@ -85,60 +70,28 @@ namespace UnityEngine.UI
     {
         Color renk = Color.white;
         public virtual Color color { get => renk; set => renk = value; }
-        public virtual Material material { get; set; }
         public virtual bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform => (RectTransform)gameObject.transform;
 
         internal override void Eklendi() { gameObject.RectYap(); }
 
         // Çizim yok: kirli işaretleri boş.
-        public virtual void SetAllDirty() { }
         public virtual void SetVerticesDirty() { }
-
-        /// <summary>
-        /// Testler için: grafiğin örgüsünü kurar (rect'i kaplayan dörtgen; Text'te harf başına bir
-        /// dörtgen) ve aynı nesnedeki BaseMeshEffect'leri sırayla uygular.
-        /// </summary>
-        internal VertexHelper OrguKur()
-        {
-            var vh = new VertexHelper();
-            OrguDoldur(vh);
-            foreach (var e in GetComponents<BaseMeshEffect>()) e.ModifyMesh(vh);
-            return vh;
-        }
-
-        internal virtual void OrguDoldur(VertexHelper vh)
-        {
-            Rect r = rectTransform.rect;
-            Dortgen(vh, r.x, r.y, r.x + r.width, r.y + r.height, color);
-        }
-
-        internal static void Dortgen(VertexHelper vh, float x0, float y0, float x1, float y1, Color32 c)
-        {
-            int i = vh.currentVertCount;
-            vh.AddVert(new Vector3(x0, y0, 0), c, new Vector4(0, 0, 0, 0));
-            vh.AddVert(new Vector3(x0, y1, 0), c, new Vector4(0, 1, 0, 0));
-            vh.AddVert(new Vector3(x1, y1, 0), c, new Vector4(1, 1, 0, 0));
-            vh.AddVert(new Vector3(x1, y0, 0), c, new Vector4(1, 0, 0, 0));
-            vh.AddTriangle(i, i + 1, i + 2);
-            vh.AddTriangle(i + 2, i + 3, i);
-        }
     }
 
     public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum Origin360 { Bottom, Right, Top, Left }
+        public enum Type { Simple, Sliced, Filled }
+        public enum FillMethod { Radial360 }
+        public enum Origin360 { Bottom, Right, Top }
 
         public Sprite sprite;
         public Type type = Type.Simple;
         public FillMethod fillMethod = FillMethod.Radial360;
         public int fillOrigin;
         public bool fillClockwise = true;
-        public bool preserveAspect;
         float dolum = 1f;
         public float fillAmount { get => dolum; set => dolum = Mathf.Clamp01(value); }
     }
@@ -180,9 +133,6 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Kaba tahmin: satır sayısı × fontSize × 1.15 × lineSpacing.</summary>
-        public virtual float preferredHeight => Satirlar().Length * fontSize * 1.15f * lineSpacing;
-
         string[] Satirlar() => Duz().Split('\n');
 
         // Zengin metin etiketleri atılmış yazı.
@@ -191,24 +141,6 @@ namespace UnityEngine.UI
             if (!supportRichText || yazi.IndexOf('<') < 0) return yazi;
             return System.Text.RegularExpressions.Regex.Replace(yazi,
                 "</?(b|i|size|color|material|quad)(=[^>]*)?>", "");
-        }
-
-        // Harf başına bir dörtgen, rect'in sol üstünden tahmini genişlikle dizilir.
-        internal override void OrguDoldur(VertexHelper vh)
-        {
-            Rect r = rectTransform.rect;
-            float w = fontSize * 0.55f, h = fontSize;
-            float y = r.y + r.height;
-            foreach (var satir in Satirlar())
-            {
-                float x = r.x;
-                foreach (char ch in satir)
-                {
-                    if (!char.IsWhiteSpace(ch)) Dortgen(vh, x, y - h, x + w, y, color);
-                    x += w;
-                }
-                y -= h * 1.15f * lineSpacing;
-            }
         }
     }
 
@@ -225,7 +157,7 @@ namespace UnityEngine.UI
 
     public class CanvasScaler : UIBehaviour
     {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
+        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
         public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
 
         public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
@@ -243,7 +175,7 @@ namespace UnityEngine.UI
         /// <summary>
         /// Ekran pikseli / tuval birimi. ScaleWithScreenSize: genişlik ve yükseklik oranlarının
         /// logaritmik (2 tabanlı) ortalaması, ağırlığı matchWidthOrHeight (0 genişlik, 1 yükseklik);
-        /// Expand küçük oranı, Shrink büyük oranı alır. Fiziksel boyut kipi burada 1 sayılır.
+        /// Expand küçük oranı, Shrink büyük oranı alır.
         /// </summary>
         internal float Olcek()
         {
@@ -275,40 +207,16 @@ namespace UnityEngine.UI
         public override void ModifyMesh(VertexHelper vh) { }
     }
 
-    public class Outline : Shadow { }
-
     /// <summary>Gerçek köşe listesi ve üçgen indisleri.</summary>
     public class VertexHelper : System.IDisposable
     {
         readonly List<UIVertex> koseler = new List<UIVertex>();
         readonly List<int> indisler = new List<int>();
 
-        public int currentVertCount => koseler.Count;
-        public int currentIndexCount => indisler.Count;
-
         public void Clear() { koseler.Clear(); indisler.Clear(); }
         public void Dispose() { Clear(); }
 
-        public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = koseler[i]; }
-        public void SetUIVertex(UIVertex vertex, int i) { koseler[i] = vertex; }
-
-        public void AddVert(UIVertex v) { koseler.Add(v); }
-        public void AddVert(Vector3 position, Color32 color, Vector4 uv0)
-        {
-            var v = UIVertex.simpleVert;
-            v.position = position; v.color = color; v.uv0 = uv0;
-            koseler.Add(v);
-        }
-
         public void AddTriangle(int idx0, int idx1, int idx2) { indisler.Add(idx0); indisler.Add(idx1); indisler.Add(idx2); }
-
-        public void AddUIVertexQuad(UIVertex[] verts)
-        {
-            int i = koseler.Count;
-            for (int k = 0; k < 4; k++) koseler.Add(verts[k]);
-            AddTriangle(i, i + 1, i + 2);
-            AddTriangle(i + 2, i + 3, i);
-        }
 
         // Her üç köşe bir üçgen.
         public void AddUIVertexTriangleStream(List<UIVertex> verts)
@@ -317,13 +225,6 @@ namespace UnityEngine.UI
             int i = koseler.Count;
             koseler.AddRange(verts);
             for (int k = 0; k + 2 < verts.Count; k += 3) AddTriangle(i + k, i + k + 1, i + k + 2);
-        }
-
-        public void AddUIVertexStream(List<UIVertex> verts, List<int> indices)
-        {
-            int i = koseler.Count;
-            if (verts != null) koseler.AddRange(verts);
-            if (indices != null) foreach (int k in indices) indisler.Add(i + k);
         }
 
         // Üçgen listesi: her indis için bir köşe (dörtgen başına altı köşe).
@@ -354,15 +255,13 @@ namespace UnityEngine.UI
 
     public struct Navigation
     {
-        public enum Mode { None, Horizontal, Vertical, Automatic, Explicit }
+        public enum Mode { None, Vertical, Automatic }
         public Mode mode;
         public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
 
     public class Selectable : UIBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
-
         // Sahnedeki bütün Selectable'lar (klavye gezinmesi için).
         static readonly List<Selectable> tum = new List<Selectable>();
 
@@ -370,7 +269,6 @@ namespace UnityEngine.UI
         public ColorBlock colors = ColorBlock.defaultColorBlock;
         public Navigation navigation = Navigation.defaultNavigation;
         public Graphic targetGraphic;
-        public Transition transition = Transition.ColorTint;
 
         internal override void Eklendi() { gameObject.RectYap(); tum.Add(this); }
         internal override void Yikildi() { tum.Remove(this); }
@@ -391,13 +289,6 @@ namespace UnityEngine.UI
                 if (dur) break;
             }
             return true;
-        }
-
-        public virtual void Select()
-        {
-            var es = EventSystem.current;
-            if (es == null || es.alreadySelecting) return;
-            es.SetSelectedGameObject(gameObject);
         }
 
         /// <summary>
@@ -452,7 +343,7 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
+        public enum Direction { LeftToRight, RightToLeft, TopToBottom }
         public class SliderEvent : UnityEvent<float> { }
 
         public RectTransform fillRect, handleRect;
@@ -466,8 +357,6 @@ namespace UnityEngine.UI
         public float maxValue { get => ust; set { ust = value; Ayarla(deger, true); } }
         public bool wholeNumbers { get => tam; set { tam = value; Ayarla(deger, true); } }
         public virtual float value { get => deger; set => Ayarla(value, true); }
-
-        public virtual void SetValueWithoutNotify(float input) { Ayarla(input, false); }
 
         // Sınırlar içine alır (tam sayı kipinde yuvarlar); değişince ve istenirse onValueChanged.
         void Ayarla(float v, bool bildir)
@@ -483,7 +372,7 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public enum LineType { SingleLine, MultiLineSubmit, MultiLineNewline }
+        public enum LineType { SingleLine }
 
         public Text textComponent;
         public Graphic placeholder;

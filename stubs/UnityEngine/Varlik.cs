@@ -40,7 +40,6 @@ namespace UnityEngine
         // alt satır önce; bağlı değilse ya da null dönerse doku değişmez.
         internal static Func<int, int, int, int, Color[]> HedefOku = null;
 
-        public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
@@ -246,7 +245,7 @@ namespace UnityEngine
         }
     }
 
-    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
+    public enum AudioType { UNKNOWN = 0, MPEG = 13, OGGVORBIS = 14, WAV = 20 }
 
     // Yalnızca süre bilgisi tutulur (örnek sayısı, kanal, hız); ses verisi saklanmaz.
     public sealed class AudioClip : Object
@@ -259,16 +258,9 @@ namespace UnityEngine
         }
 
         public float length => hz > 0 ? (float)ornek / hz : 0f;
-        public int samples => ornek;
-        public int channels => kanal;
-        public int frequency => hz;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
             => new AudioClip(name, lengthSamples, channels, frequency);
-
-        // Dosya baytlarından klip (Resources vb. için); çözülemezse null.
-        internal static AudioClip Yukle(byte[] veri, AudioType tip, string ad)
-            => Coz(veri, tip, out int o, out int k, out int h) ? new AudioClip(ad, o, k, h) : null;
 
         // Başlıktan örnek sayısı/kanal/hız; her iş parçacığından çağrılabilir.
         internal static bool Coz(byte[] v, AudioType tip, out int ornek, out int kanal, out int hz)
