@@ -94,4 +94,16 @@ public class SesTestleri
         Assert.False(o.menu.Acik);
         Assert.False(AudioListener.pause);
     }
+
+    [Fact]
+    public void Sinirlayici_tepeleri_bastirir_sessize_donunce_kazanc_geri_gelir()
+    {
+        var d = new float[48000 + 2400];
+        for (int i = 0; i < d.Length; i++) d[i] = i < 2400 ? (i % 2 == 0 ? 1.5f : -1.5f) : 0.3f;
+
+        SesOlcer.SinirlaDizi(d, 48000);
+
+        Assert.All(d, v => Assert.True(Mathf.Abs(v) < 0.96f));
+        Assert.Equal(0.3f, d[^1], 3);
+    }
 }
