@@ -152,7 +152,6 @@ public class Oyun : MonoBehaviour
         fx.Isit();
         kalanKg = oncekiKg = V.baslangicKarKg;
         ui.Win(win, V.winHedef, false);
-        ui.Zafer(V.zafer, V.tur);
         StartCoroutine(sahne.YansimalariCek(IsikAyarla));
         basladi = kurBasladi;
         // Yeniden kurma bayrakları bir kez kullanılır.
@@ -317,7 +316,6 @@ public class Oyun : MonoBehaviour
         Ayarlar.Kaydet();
         ui.Win(win, V.winHedef, true);
         ui.Buyuk("TERTEMİZ!", "WIN " + win + "/" + V.winHedef, 4f);
-        ui.Zafer(V.zafer, V.tur);
         heyecan.Win();
         sahne.Kutlama();
         fx.Gosteri(5f, 24);
@@ -382,6 +380,7 @@ public class Oyun : MonoBehaviour
         ui.Hiz(itici.hizKalan);
         ui.AletSayac(itici.SayacMetni());
         ui.Otomatik(OtomatikAktif);
+        // Zafer rozeti her kare: WIN ve menüdeki sıfırlama burada görünür.
         ui.Zafer(Ayarlar.V.zafer, Ayarlar.V.tur);
     }
 
