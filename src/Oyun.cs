@@ -63,6 +63,8 @@ public class Oyun : MonoBehaviour
     int sayimSn;
     double sayiBirikim;
     float sayiT;
+    /// <summary>Katman başından (dolum sonu, yeni tur) beri sayaçtan düşen kar.</summary>
+    double katmanDusen;
 
     // Hediye etkileri
     const float ISIK_SURE = 12f, ISIK_DONUS = 1.5f;
@@ -190,7 +192,7 @@ public class Oyun : MonoBehaviour
     void YeniTur(string neden)
     {
         kalanKg = oncekiKg = Ayarlar.V.baslangicKarKg;
-        hizKg = 0;
+        hizKg = katmanDusen = 0;
         YenidenDoluyor = true;
         fx.Temizle();
         kombo.Temizle();
@@ -223,6 +225,7 @@ public class Oyun : MonoBehaviour
     {
         if (kg <= 0) return;
         kalanKg = Math.Max(0, kalanKg - kg);
+        katmanDusen += kg;
         Rekabet.Ekle(kg);
     }
 
@@ -271,7 +274,7 @@ public class Oyun : MonoBehaviour
             return;
         }
         SayimYakin = kalanKg <= SayimEsigi;
-        if (!YenidenDoluyor && !pist.CigSuruyor && pist.Oran < KATMAN_BOS && !SayimYakin)
+        if (!YenidenDoluyor && !pist.CigSuruyor && (pist.Oran < KATMAN_BOS || katmanDusen >= Ayarlar.V.katmanKg) && !SayimYakin)
         {
             Gunluk.Yaz("Katman bitti, kalan " + Arayuz.Kg(kalanKg) + ": pist yeniden doluyor");
             heyecan.KatmanBitti();
@@ -321,6 +324,8 @@ public class Oyun : MonoBehaviour
         fx.Gosteri(5f, 24);
         Spiker.Soyle("tertemiz");
         kutlamaT = KUTLAMA;
+        // Kutlama erimesi katman yüzdesi sayılmaz; pist yeni turda dolar.
+        YenidenDoluyor = true;
         Gunluk.Yaz("WIN " + win + "/" + V.winHedef + " (zafer " + V.zafer + ", yeni tur " + V.tur + ")");
     }
 
@@ -412,7 +417,7 @@ public class Oyun : MonoBehaviour
         Vector2 fareD = fare.delta.ReadValue();
         if (kb.anyKey.isPressed || fareD.sqrMagnitude > 0f || fare.leftButton.isPressed || fare.rightButton.isPressed)
             sonGirdi = Time.unscaledTime;
-        bool otomatik = V.otomatikSurus == "hep" || (V.otomatikSurus == "birakinca" && Time.unscaledTime - sonGirdi >= BIRAKINCA);
+        bool otomatik = V.otomatikSurus == "hep" || (V.otomatikSurus != "kapali" && Time.unscaledTime - sonGirdi >= BIRAKINCA);
         if (otomatik != OtomatikAktif)
         {
             OtomatikAktif = otomatik;
@@ -494,12 +499,13 @@ public class Oyun : MonoBehaviour
             firtinaT -= dt;
             if (firtinaT <= 0f) sahne.YogunKar(1f);
         }
-        if (YenidenDoluyor)
+        if (YenidenDoluyor && kutlamaT <= 0f)
         {
             pist.Doldur(dt * DOLUM_HIZI, 1f, false);
             if (pist.DolumBitti)
             {
                 YenidenDoluyor = false;
+                katmanDusen = 0;
                 itici.AlanAc(pist, oyuncu, yon);
                 Gunluk.Yaz("Pist doldu");
             }

@@ -41,7 +41,7 @@ public class SurusTestleri
     [Fact]
     public void Birakinca_8_sn_girdisizlikte_otomatik_surus_baslar_tus_geri_alir()
     {
-        var o = Motor.Oyunda("{\"ayarSurumu\": 13, \"otomatikSurus\": \"birakinca\"}");
+        var o = Motor.Oyunda("{\"ayarSurumu\": 13, \"otomatikSurus\": \"Birakinca\"}");
 
         Motor.Kare(60 * 7);
         Assert.False(o.OtomatikAktif);

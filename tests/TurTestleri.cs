@@ -20,13 +20,16 @@ public class TurTestleri
     }
 
     [Fact]
-    public void Temizlenen_pist_kar_kalmisken_yeniden_dolar()
+    public void Katman_kadar_kar_dusunce_kar_kalmisken_pist_yeniden_dolar()
     {
-        var o = Motor.Oyunda();
-        double kalan = o.KalanKg;
-
-        o.pist.HepsiniSil();
+        var o = Motor.Oyunda("{\"ayarSurumu\": 13, \"katmanKg\": 1000, \"baslangicKarKg\": 5000, \"otomatikSurus\": \"kapali\"}");
+        o.Eridi(600);
         Motor.Kare();
+        Assert.False(o.YenidenDoluyor);
+
+        o.Eridi(400);
+        Motor.Kare();
+        double kalan = o.KalanKg;
 
         Assert.True(o.YenidenDoluyor);
         Assert.True(Motor.Bekle(() => !o.YenidenDoluyor, 10f, 0.1f));
@@ -47,8 +50,9 @@ public class TurTestleri
         Assert.Equal(0, o.KalanKg);
         Assert.Contains("WIN 1/10", Motor.Gunluk);
 
-        // Kutlamadan sonra yeni tur başlar.
+        // Kutlamadan sonra yeni tur başlar; kutlama erimesi yüzde yazısı vermez.
         Assert.True(Motor.Bekle(() => o.KalanKg == 1000, 8f));
+        Assert.DoesNotContain("Kutlama: %", Motor.Gunluk);
     }
 
     [Fact]
