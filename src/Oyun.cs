@@ -63,7 +63,7 @@ public class Oyun : MonoBehaviour
     int sayimSn;
     double sayiBirikim;
     float sayiT;
-    /// <summary>Katman başından (dolum sonu, yeni tur) beri sayaçtan düşen kar.</summary>
+    /// <summary>Son dolum bitiminden (yeni tur da dolumla başlar) beri sayaçtan düşen kar.</summary>
     double katmanDusen;
 
     // Hediye etkileri
@@ -192,7 +192,7 @@ public class Oyun : MonoBehaviour
     void YeniTur(string neden)
     {
         kalanKg = oncekiKg = Ayarlar.V.baslangicKarKg;
-        hizKg = katmanDusen = 0;
+        hizKg = 0;
         YenidenDoluyor = true;
         fx.Temizle();
         kombo.Temizle();
