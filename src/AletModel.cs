@@ -262,6 +262,7 @@ public class AletModel
                                 -0.0005f), Quaternion.identity, new Vector3(1, 1, 0.45f)) });
                 }
                 P("Civata", Ag.Birlestir(diz, "Civata"), galvaniz, true);
+                Object.Destroy(dis);
                 foreach (float sx in new[] { -1f, 1f })
                 {
                     // The tips sit 4 mm inside the blade ends, whereas the blower side plates

@@ -1467,9 +1467,9 @@ public class Arayuz : MonoBehaviour
         // skipped.
         if (ekran.z <= 0) return;
         var scaler = tuval.GetComponent<CanvasScaler>();
-        // Only the screen height is used for scaling. Example: on a 1080 px tall screen, olcek is
-        // 0.5625, so screen y 540 becomes canvas y 960.
-        float olcek = Screen.height / H;   // ekran pikselinden canvas birimine
+        // The canvas's own scale factor, which blends width and height half and half. Example: on
+        // a 540x960 screen, olcek is 0.5, so screen y 480 becomes canvas y 960.
+        float olcek = tuval.scaleFactor;   // ekran pikselinden canvas birimine
         var p = new Vector2(ekran.x / olcek, ekran.y / olcek);
         // X is clamped so the 360 px wide text stays near the middle columns.
         p.x = Mathf.Clamp(p.x, 177.20001f, 870.4f);

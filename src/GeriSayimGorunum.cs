@@ -107,6 +107,9 @@ public class GeriSayimGorunum {
         catlak.color = new Color(1, 1, 1, 0);
         govde.localScale = Vector3.one;
         govde.localRotation = Quaternion.identity;
+        // An ending cut short by a new count leaves its shake offset and ring scale behind.
+        govde.anchoredPosition = Vector2.zero;
+        halka.rectTransform.localScale = Vector3.one;
     }
 
     /// <summary>Yeni saniye — rakam nabizla buyur, son saniyelerde renkler altina doner.</summary>
@@ -186,8 +189,7 @@ public class GeriSayimGorunum {
             halka.color = Color.Lerp(Buz, new Color(0.7f, 0.85f, 1f), a);
             // The group starts fading at a = 0.35 (t ≈ 0.245 s), just as the shake ends.
             grup.alpha = 1f - Mathf.Clamp01((a - 0.35f) / 0.65f);
-            // Baslat never resets govde's position, so the last shake offset has to be cleared
-            // here.
+            // The last shake offset is cleared here too, so a hidden countdown holds no offset.
             if (a >= 1f) { govde.anchoredPosition = Vector2.zero; Gizle(); }
         } else if (kip == Kip.Patladi) {
             float a = Mathf.Clamp01(t / 0.5f);
@@ -199,8 +201,7 @@ public class GeriSayimGorunum {
             // The square keeps the burst bright early on, then drops it quickly near the end.
             grup.alpha = 1f - a * a;
             if (a >= 1f) {
-                // Baslat never resets the ring's own scale, so it would start the next countdown
-                // at 1.6 without this.
+                // The ring's own scale is put back here too, not only when the next count starts.
                 halka.rectTransform.localScale = Vector3.one;
                 Gizle();
             }

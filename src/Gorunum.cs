@@ -46,6 +46,8 @@ public static class Gorunum
         // DikeyGradyan multiplies its colours by the vertex colour, so any non-white text colour
         // would tint the gradient.
         t.color = Color.white; // dolguyu gradyan boyar
+        // An already white text is not dirtied by the colour, so the new fields need a rebuild.
+        t.SetVerticesDirty();
         return dg;
     }
 
@@ -152,8 +154,9 @@ public static class Gorunum
         }
         tex.SetPixels32(pix);
         tex.Apply();
-        // Slice borders of r + 2 keep the rounded corners and the rim in the unstretched slices.
-        float u = r + 2;
+        // Slice borders of r + 2 keep the rounded corners and the rim in the unstretched slices;
+        // they stop at half the size, so opposite borders never overlap.
+        float u = Mathf.Min(r + 2, n / 2f);
         return Sprite.Create(tex, new Rect(0, 0, n, n), new Vector2(0.5f, 0.5f), 100, 0,
             SpriteMeshType.FullRect, new Vector4(u, u, u, u));
     }

@@ -46,16 +46,18 @@ public static class Gunluk
     {
         if (dosya == null || !File.Exists(dosya)) return;
         if (new FileInfo(dosya).Length < ENCOK) return;
+        // Archives take the live file's own name, so gunluk_liste.txt rotates apart from gunluk.txt.
+        string kok = Path.GetFileNameWithoutExtension(dosya);
         // The loop counts down so each file moves into a slot already emptied. The oldest,
         // gunluk_5, is deleted first, then _4 becomes _5, and so on down to _1 becoming _2.
         for (int i = ESKI - 1; i >= 1; i--)
         {
-            string a = Path.Combine(klasor, "gunluk_" + i + ".txt");
-            string b = Path.Combine(klasor, "gunluk_" + (i + 1) + ".txt");
+            string a = Path.Combine(klasor, kok + "_" + i + ".txt");
+            string b = Path.Combine(klasor, kok + "_" + (i + 1) + ".txt");
             if (File.Exists(b)) File.Delete(b);
             if (File.Exists(a)) File.Move(a, b);
         }
-        string ilk = Path.Combine(klasor, "gunluk_1.txt");
+        string ilk = Path.Combine(klasor, kok + "_1.txt");
         if (File.Exists(ilk)) File.Delete(ilk);
         File.Move(dosya, ilk);
     }

@@ -706,7 +706,8 @@ public class Itici : MonoBehaviour
         // Under half a second is snapped to zero. A 3 s boost met by a 3 s slowdown cancels.
         if (Mathf.Abs(hizKalan) < 0.5f) hizKalan = 0f;
         // Zıt yönde gelirse süreler birbirinden düşülür
-        if (onceki * yon < 0f)
+        // A sum that flips sign leaves the new direction active, which the last line reports.
+        if (onceki * yon < 0f && hizKalan * yon <= 0f)
             return hizKalan == 0f ? "Hız x2 ve Yavaşlat birbirini götürdü"
                 : (yon > 0 ? "Yavaşlatma azaldı" : "Hız x2 azaldı");
         return yon > 0 ? "HIZ x2: +" + Mathf.RoundToInt(ek) + " sn" : "YAVAŞLAT x0,5: +" + Mathf.RoundToInt(ek) + " sn";

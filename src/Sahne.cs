@@ -1311,7 +1311,7 @@ public class Sahne : MonoBehaviour {
         var teker = Ag.Silindir(.33f, .24f, 20, .04f);
         foreach (float x in new[] { -.8f, .8f })
             foreach (float z in new[] { -1.32f, 1.32f })
-                Parca(teker, lastik, Y(x > 0 ? .8f : -.56f, .33f, z), q * Quaternion.Euler(0, 0, 90));
+                Parca(teker, lastik, Y(x, .33f, z), q * Quaternion.Euler(0, 0, 90));
         foreach (float x in new[] { -.62f, .62f })
         {
             Parca(Ag.Kutu(new Vector3(.32f, .12f, .04f), .02f, 1), farMat, Y(x, .72f, 2.1f), q);
