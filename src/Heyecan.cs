@@ -285,9 +285,9 @@ public class Heyecan : MonoBehaviour
             rectTransform.sizeDelta = new Vector2(720f, 720f);
             catlakIm.transform.SetSiblingIndex(2);
         }
-        // Converts screen pixels to the 1920-high reference space. The clamp keeps the 720-unit
-        // crack from centring too near the screen edges.
-        float num = (float)Screen.height / 1920f;
+        // Converts screen pixels to canvas units by the canvas's own scale factor. The clamp keeps
+        // the 720-unit crack from centring too near the screen edges.
+        float num = ui.tuval.scaleFactor;
         catlakYer = new Vector2(Mathf.Clamp(ekran.x / num, 200f, 880f), Mathf.Clamp(ekran.y / num, 460.8f, 1152f));
         catlakT = 0f;
         catlakIm.rectTransform.localRotation = Quaternion.Euler(0f, 0f, Random.Range(0f, 360f));
