@@ -1850,12 +1850,13 @@ public class Sahne : MonoBehaviour {
         yield return null;
         yield return Cek(probA);
         Shader.SetGlobalFloat("_YK_Susler", 0);
-        // The decoration lights stay at 0 past this point; their original intensities are kept in
-        // susGuc.
+        // The decoration lights are at 0 for capture C only; susGuc gives their intensities back.
         for (int k = 0; k < susIsiklari.Count; k++) susIsiklari[k].intensity = 0;
         yield return null;
         yield return Cek(probC);
         isikAyarla(1);
+        Shader.SetGlobalFloat("_YK_Susler", 1);
+        for (int k = 0; k < susIsiklari.Count; k++) susIsiklari[k].intensity = susGuc[k];
         // The cubes move into static fields so a later Kur reuses them instead of rendering again.
         kupA = probA.realtimeTexture;
         kupB = probB.realtimeTexture;
