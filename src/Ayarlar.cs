@@ -198,7 +198,7 @@ public static class Ayarlar
             // Borderless mode first sets a windowed size. Kare strips the frame three frames
             // later.
             case "1080x1920_kenarliksiz": hedef = Sigdir(1080, 1920); Screen.SetResolution(hedef.x, hedef.y, FullScreenMode.Windowed); kenarliksizBoy = hedef; kenarliksizIstek = 3; break;
-            // Unlike the other modes, this one skips Sigdir and always asks for 1080x1920.
+            // Like a hand-given GxY, this mode skips Sigdir; it always asks for 1080x1920.
             case "1080x1920_tam": hedef = new Vector2Int(1080, 1920); Screen.SetResolution(hedef.x, hedef.y, FullScreenMode.Windowed); kenarliksizBoy = hedef; kenarliksizIstek = 3; break;
             default: // otomatik ya da elle verilen GxY
                      // Each dimension takes 3–4 digits, e.g. "800x1422". Anything else, null

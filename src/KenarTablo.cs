@@ -45,7 +45,7 @@ public class KenarTablo
 
         sol = Sutun(k, "Kostek", true);
         sag = Sutun(k, "Yardim", false);
-        var tKosek = new Color(1f, 0.58f, 0.32f);
+        var tKostek = new Color(1f, 0.58f, 0.32f);
         var tYardim = new Color(0.50f, 1f, 0.84f);
         var satirlar = new[]
         {
@@ -56,7 +56,7 @@ public class KenarTablo
             (Hediye.Yavaslat, "x0,5", "HIZ", Hediye.HizX2, "x2", "HIZ"),
         };
         float y = 0;
-        Baslik(sol, yazi, "KÖSTEK", tKosek, true);
+        Baslik(sol, yazi, "KÖSTEK", tKostek, true);
         Baslik(sag, yazi, "YARDIM", tYardim, false);
         y = 0;
         foreach (var s in satirlar)
@@ -66,7 +66,7 @@ public class KenarTablo
             // A row with neither gift mapped takes no height. One missing side leaves a gap in
             // that column.
             if (!kt && !yt) continue;
-            if (kt) OgeKur(sol, yazi, rakam, s.Item1, s.Item2, s.Item3, tKosek, y, true, false);
+            if (kt) OgeKur(sol, yazi, rakam, s.Item1, s.Item2, s.Item3, tKostek, y, true, false);
             if (yt) OgeKur(sag, yazi, rakam, s.Item4, s.Item5, s.Item6, tYardim, y, false, false);
             y += OGE;
         }
@@ -130,9 +130,9 @@ public class KenarTablo
         c.SetParent(s, false);
         c.anchorMax = c.anchorMin = new Vector2(0.5f, 1);
         c.pivot = new Vector2(0.5f, 0.5f);
-        float ik = kucuk ? 54f : IKON, genel = kucuk ? KUCUK : OGE;
-        c.anchoredPosition = new Vector2(0, -(y + genel / 2f));
-        c.sizeDelta = new Vector2(GEN, genel);
+        float ik = kucuk ? 54f : IKON, boy = kucuk ? KUCUK : OGE;
+        c.anchoredPosition = new Vector2(0, -(y + boy / 2f));
+        c.sizeDelta = new Vector2(GEN, boy);
         var o = new Oge { h = h, r = c };
         // One glow sprite is shared by every entry and every table instance. It is made on first
         // use only.
@@ -254,8 +254,7 @@ public class KilometreSayaci
         parlamaIm = new GameObject("Parlama").AddComponent<Image>();
         parlamaIm.transform.SetParent(kok, false);
         parlamaIm.raycastTarget = false;
-        var ts = Dokular.Leke(64, 0.15f, "SayacParlama");
-        parlamaIm.sprite = Sprite.Create(ts, new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+        parlamaIm.sprite = Sprite.Create(Dokular.Leke(64, 0.15f, "SayacParlama"), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
         parlamaIm.color = new Color(1f, 1f, 1f, 0f);
         parlama = parlamaIm.rectTransform;
         parlama.sizeDelta = new Vector2(enGenis * 0.9f, satirY * 1.6f);
@@ -379,25 +378,25 @@ public class KilometreSayaci
                 double tS = Math.Min(0.1, Math.Max(1e-7, mutlak * 0.3 / birim));
                 d += Yumusak((float)((t - (1d - tS)) / tS));
             }
-            // The local alt shadows the field; the next lines write the field through this.alt.
-            // alt becomes the following digit (9 wraps to 0), which waits one row below.
-            int alt = Mathf.FloorToInt(d) % 10;
+            // rakam is the digit shown in ust; it then becomes the following digit (9 wraps to 0),
+            // which waits one row below in alt.
+            int rakam = Mathf.FloorToInt(d) % 10;
             float f = d - Mathf.Floor(d);
             int i = n - 1 - oi;
-            if (gosterilen[i] != alt)
+            if (gosterilen[i] != rakam)
             {
                 // The bounce starts only on a real change after the first draw of a slow, moving
                 // digit. A relayout sets gosterilen to -1 first, so it never bounces.
                 if (gosterilen[i] >= 0 && yavas && cH > 0d) zipla[i] = 0.2f;
-                gosterilen[i] = alt;
-                ust[i].text = ((char)('0' + alt)).ToString();
-                alt = (alt + 1) % 10;
-                this.alt[i].text = ((char)('0' + alt)).ToString();
+                gosterilen[i] = rakam;
+                ust[i].text = ((char)('0' + rakam)).ToString();
+                rakam = (rakam + 1) % 10;
+                alt[i].text = ((char)('0' + rakam)).ToString();
             }
             // f pushes the current digit up and pulls the next one in from below. The cell's
             // RectMask2D clips both to one row.
             ust[i].rectTransform.anchoredPosition = new Vector2(0f, f * satirY);
-            this.alt[i].rectTransform.anchoredPosition = new Vector2(0f, f * satirY - satirY);
+            alt[i].rectTransform.anchoredPosition = new Vector2(0f, f * satirY - satirY);
             birim *= 10d;
         }
         for (int i = 0; i < n; i++)
@@ -425,7 +424,7 @@ public class KilometreSayaci
         // This is true only on the frame that crosses 0.8. It clears the shine strength once
         // instead of leaving the last sweep frozen.
         bool parlakKapat = parlakT > 0.8f && parlakT - dt <= 0.8f;
-        // The sweep runs from one counter width beyond the left edge to one beyond the right edge,
+        // The sweep runs from one font size (boyu) beyond the left edge to one beyond the right edge,
         // so it enters and leaves fully off the digits.
         float parlakX = -toplamG / 2f - boyu + (toplamG + boyu * 2f) * Mathf.Clamp01(parlakT / 0.8f);
         // Sadece değişince — yoksa her karede onlarca katman yeniden üretilir.

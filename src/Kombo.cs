@@ -56,7 +56,7 @@ public class Kombo : MonoBehaviour
         }
         // The sizes match the Yazi sizes (50, 52, 88), so these glyphs are in the font texture
         // before the first preferredWidth measurement.
-        foreach (int pl in new[] { 50, 52, 88 }) font.RequestCharactersInTexture("0123456789xKOMBO! ", pl, Arayuz.Stil);
+        foreach (int boy in new[] { 50, 52, 88 }) font.RequestCharactersInTexture("0123456789xKOMBO! ", boy, Arayuz.Stil);
         ses = o.ses.kombo;
     }
 
@@ -125,8 +125,9 @@ public class Kombo : MonoBehaviour
         for (int i = 0; i < yuvalar.Length; i++)
         {
             Giris other = yuvalar[i].g;
-            // A free or fully faded row is taken at once. Otherwise idx ends on the row whose last
-            // gift is oldest. min starts at MaxValue, so idx is always set.
+            // A free row, or one idle for more than SONME (maybe still fading out), is taken at
+            // once. Otherwise idx ends on the row whose last gift is oldest. min starts at
+            // MaxValue, so idx is always set.
             if (other == null || Time.unscaledTime - other.son > SONME) { idx = i; break; }
             if (other.son < min) { min = other.son; idx = i; }
         }
@@ -174,23 +175,23 @@ public class Kombo : MonoBehaviour
         y.gKombo.ust = Color.white;
         y.gKombo.alt = Color.Lerp(alt, Color.white, .35f);
         y.gKombo.Yenile();
-        const float gIsik = 76, gBoslu = 12;
+        const float gIkon = 76, gBoslu = 12;
         // İçerik ekrana sığmalı: isim uzarsa kısaltılır
         float wS = y.sayi.preferredWidth + 14, wK = y.kombo.preferredWidth + 6;
         float wA = y.ad.preferredWidth;
         string tam = y.ad.text;
         // Fixed parts are 76 + 3×12 + 40 = 152, so name + count + KOMBO must fit in 488 px. The
         // name is trimmed one character at a time but keeps at least 4.
-        for (int i = tam.Length - 1; i >= 4 && gIsik + gBoslu + wA + gBoslu + wS + gBoslu + wK + 40f > ORTA; i--)
+        for (int i = tam.Length - 1; i >= 4 && gIkon + gBoslu + wA + gBoslu + wS + gBoslu + wK + 40f > ORTA; i--)
         { y.ad.text = tam.Substring(0, i).TrimEnd() + "…"; wA = y.ad.preferredWidth; }
-        float hamGen = gIsik + gBoslu + wA + gBoslu + wS + gBoslu + wK;   // olcek 1'deki gerçek çizim genişliği
+        float hamGen = gIkon + gBoslu + wA + gBoslu + wS + gBoslu + wK;   // olcek 1'deki gerçek çizim genişliği
         float x2 = -hamGen / 2f;
         // The tier scale is capped so the scaled row still fits ORTA. With hamGen 560, 640/600 ≈
         // 1.07, so tier 5's 1.13 becomes 1.07.
         y.hedefOlcek = Mathf.Min(Olcek(g.sayi), ORTA / (hamGen + 40f));   // ölçekli hali de ekrana sığmalı
         y.gen = hamGen + 40f;
         // Pieces are laid out left to right from -hamGen/2, so the row is centred on its root.
-        y.ikon.rectTransform.anchoredPosition = new Vector2(x2 + gIsik / 2f, 0); x2 += gIsik + gBoslu;
+        y.ikon.rectTransform.anchoredPosition = new Vector2(x2 + gIkon / 2f, 0); x2 += gIkon + gBoslu;
         y.ad.rectTransform.anchoredPosition = new Vector2(x2 + wA / 2f, 0); x2 += wA + gBoslu;
         y.sayi.rectTransform.anchoredPosition = new Vector2(x2 + wS / 2f, 6); y.isin.rectTransform.anchoredPosition = new Vector2(x2 + wS / 2f, 4); x2 += wS + gBoslu;
         y.kombo.rectTransform.anchoredPosition = new Vector2(x2 + wK / 2f, 0);

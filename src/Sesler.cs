@@ -22,7 +22,7 @@ public class Sesler : MonoBehaviour
 
     public void Kur()
     {
-        // Projede ses dosyası yok: her ses aynı uzunlukta sessiz bir yer tutucudur.
+        // Projede ses dosyası yok: her ses kendi uzunluğunda sessiz bir yer tutucudur.
         tik = Bos("tik", 0.05f); zil = Bos("zil", 0.8f); kombo = Bos("kombo", 0.6f);
         kartopu = Bos("kartopu", 0.4f); fisekKalkis = Bos("fisekKalkis", 0.9f); fisekPatlama = Bos("fisekPatlama", 1.2f);
         serpme = Bos("serpme", 0.7f); sicakRuzgar = Bos("sicakRuzgar", 2.5f); cizirti = Bos("cizirti", 1f);
@@ -85,7 +85,7 @@ public class Sesler : MonoBehaviour
     void Update()
     {
         var V = Ayarlar.V;
-        // Kısma 0.15 sn'de iner, yarım saniyede geri gelir.
+        // Kısma yaklaşık 0.11 sn'de iner, 0.33 sn'de geri gelir.
         kisma = Mathf.MoveTowards(kisma, SpikerKonusuyor ? KISIK : 1f, Time.unscaledDeltaTime * (SpikerKonusuyor ? 6f : 2f));
         foreach (var a in efekt) a.volume = V.efektSes * kisma;
         sayac.volume = V.efektSes * kisma;
