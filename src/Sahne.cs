@@ -430,30 +430,30 @@ public class Sahne : MonoBehaviour {
         // that ground point sits at bicakY. With the defaults: (0.213 + 0.561) / (0.78 - 0.24) ≈
         // 1.43. It is built from the constants, not from h and e, so the span does not follow the
         // live pose; only rCarp scales it.
-        float lerpy = (Mathf.Tan(TAKIP_E * Mathf.Deg2Rad) - aTavan) / (tabanUfuk - bicakY);
-        float eRad_ = e * Mathf.Deg2Rad;
+        float aciklik = (Mathf.Tan(TAKIP_E * Mathf.Deg2Rad) - aTavan) / (tabanUfuk - bicakY);
+        float eRad = e * Mathf.Deg2Rad;
         // The same ground-point slope, but for the live height and pitch.
-        float aKes = -Mathf.Tan(Mathf.Atan2(h, D) - eRad_);
-        float carp = lerpy * rCarp;
-        // tepe is the lower edge (it goes into Frustum's bottom argument) and alt is one span
-        // above it. The ground point therefore lands at fraction bicakY up the viewport. With the
-        // defaults: tepe ≈ -0.905 and alt ≈ 0.528, about 70° vertically.
-        float tepe = aKes - bicakY * carp;
-        float alt = tepe + carp;
+        float aKes = -Mathf.Tan(Mathf.Atan2(h, D) - eRad);
+        float carp = aciklik * rCarp;
+        // alt is the lower edge (Frustum's bottom argument) and ust is one span above it. The
+        // ground point therefore lands at fraction bicakY up the viewport. With the defaults:
+        // alt ≈ -0.905 and ust ≈ 0.528, about 70° vertically.
+        float alt = aKes - bicakY * carp;
+        float ust = alt + carp;
         // Where the horizon actually lands for this pose. It equals tabanUfuk only at the
         // reference pose with rCarp 1, and the result is written back into the public ufukY.
-        ufukY = bicakY + (Mathf.Tan(eRad_) - aKes) / carp;
+        ufukY = bicakY + (Mathf.Tan(eRad) - aKes) / carp;
         // GenisCarpan scales both edges about the view axis. ufukY above is computed before this
         // scale, so it only holds while GenisCarpan is 1.
         float u = GenisCarpan;
-        tepe *= u;
         alt *= u;
+        ust *= u;
         // The horizontal half-span follows from the aspect ratio, so pixels stay square. All edges
         // are tangents, which is why they are multiplied by near below: Frustum takes edge
         // positions on the near plane.
         float sagU = asp * carp * u / 2f;
         float n = kam.nearClipPlane;
-        return Matrix4x4.Frustum(-sagU * n, sagU * n, tepe * n, alt * n, n, kam.farClipPlane);
+        return Matrix4x4.Frustum(-sagU * n, sagU * n, alt * n, ust * n, n, kam.farClipPlane);
     }
 
     public float GenisCarpan = 1f;
@@ -470,9 +470,9 @@ public class Sahne : MonoBehaviour {
             takip.SetParent(transform, false);
         }
         Vector3 ileri = Quaternion.Euler(0, yon, 0) * Vector3.forward;
-        float ang = Harita.Uzaklik(oyuncu, ileri, 15f);
+        float mesafe = Harita.Uzaklik(oyuncu, ileri, 15f);
         // k is 1 when Harita.Uzaklik returns 3 or less, 0 from 9 up, and linear in between.
-        float k = 1f - Mathf.InverseLerp(3f, 9f, ang);
+        float k = 1f - Mathf.InverseLerp(3f, 9f, mesafe);
         // On the first frame, yaw and closeness start at their targets instead of easing in from
         // zero.
         if (!kHazir) { kYaw = yon; yakinK = k; }
@@ -488,7 +488,7 @@ public class Sahne : MonoBehaviour {
         Vector3 f = Quaternion.Euler(0, kYaw, 0) * Vector3.forward;
         // The camera sits 0.9 m behind the player along the smoothed heading kYaw, not the raw
         // yon.
-        Vector3 hedef = new Vector3(oyuncu.x, h + yay, oyuncu.z) - f * .9f;
+        Vector3 hedef = new Vector3(oyuncu.x, h + yay, oyuncu.z) - f * TAKIP_B;
         // If the target is more than 6 m away (36 = 6²), the camera snaps instead of damping
         // across the gap; velocity is reset with it.
         if (!kHazir || (kPos - hedef).sqrMagnitude > 36f)
@@ -585,30 +585,30 @@ public class Sahne : MonoBehaviour {
         zeminMat = new Material(Shader.Find("YK/Sokak")) { name = "Sokak" };
         // zemin 5m karelerden; yalnız yürünebilir alana değen kareler üretilir
         Harita.GolgelendiriciyeVer();
-        const float DIS = 75f, YAP = 5f;
+        const float DIS = 75f, KARE = 5f;
         var v = new List<Vector3>();
         var t = new List<int>();
         // A 150 m square in 5 m cells gives n = 30, so 900 candidate cells.
-        int n = Mathf.RoundToInt(DIS * 2 / YAP);
+        int n = Mathf.RoundToInt(DIS * 2 / KARE);
         for (int j = 0; j < n; j++)
             for (int i = 0; i < n; i++)
             {
-                float dx = -DIS + i * YAP, dz = -DIS + j * YAP;
+                float dx = -DIS + i * KARE, dz = -DIS + j * KARE;
                 bool u = false;
                 // Each cell is tested on a 0.5 m grid that reaches 0.5 m past every edge: 13 × 13
                 // = 169 points, stopping at the first hit. Cells that only touch walkable ground
                 // are kept too.
-                for (float a = -.5f; a <= YAP + .51f && !u; a += .5f)
-                    for (float b = -.5f; b <= YAP + .51f && !u; b += .5f)
+                for (float a = -.5f; a <= KARE + .51f && !u; a += .5f)
+                    for (float b = -.5f; b <= KARE + .51f && !u; b += .5f)
                         u = Harita.Yurunur(dx + a, dz + b);
                 if (!u) continue;
                 int k = v.Count;
                 // Corners are ordered so both triangles wind clockwise seen from above, which
                 // makes them face up in Unity.
                 v.Add(new Vector3(dx, 0, dz));
-                v.Add(new Vector3(dx, 0, dz + YAP));
-                v.Add(new Vector3(dx + YAP, 0, dz + YAP));
-                v.Add(new Vector3(dx + YAP, 0, dz));
+                v.Add(new Vector3(dx, 0, dz + KARE));
+                v.Add(new Vector3(dx + KARE, 0, dz + KARE));
+                v.Add(new Vector3(dx + KARE, 0, dz));
                 t.AddRange(new[] { k, k + 1, k + 2, k, k + 2, k + 3 });
             }
         var m = new Mesh { name = "Zemin", indexFormat = UnityEngine.Rendering.IndexFormat.UInt32 };
@@ -626,17 +626,17 @@ public class Sahne : MonoBehaviour {
 
     void Mahalle(bool susAcik)
     {
-        Color[] dokular = {
+        Color[] duvarRenk = {
             new Color(.95f,.8f,.62f), new Color(.86f,.55f,.45f), new Color(.98f,.93f,.8f), new Color(.7f,.8f,.88f),
             new Color(.92f,.72f,.72f), new Color(.8f,.62f,.5f), new Color(.88f,.9f,.72f)
         };
         float[] boylar = { 9.6f, 10.4f, 9.2f, 10.8f, 9.9f, 10.2f, 9.4f };
         // araba renkleri
-        Color[] isiklar = { new Color(.55f,.05f,.06f), new Color(.08f,.12f,.25f), new Color(.75f,.76f,.78f),
-                            new Color(.05f,.05f,.055f), new Color(.12f,.25f,.2f), new Color(.85f,.83f,.78f) };
-        var doLaYuklu = new Dictionary<int, Material>();
+        Color[] arabaRenk = { new Color(.55f,.05f,.06f), new Color(.08f,.12f,.25f), new Color(.75f,.76f,.78f),
+                              new Color(.05f,.05f,.055f), new Color(.12f,.25f,.2f), new Color(.85f,.83f,.78f) };
+        var duvarMatlar = new Dictionary<int, Material>();
         var sinirlar = Harita.Sinirlar();
-        int dok = 0;
+        int evSay = 0;
         int garaj = 0;
         var rnd = new Random(7);
 
@@ -679,34 +679,34 @@ public class Sahne : MonoBehaviour {
                 for (int e = 0; e < adet; e++)
                 {
                     Vector2 mE = v0 + ileri * (yUz * (e + .5f)) + iy * BAHCE;
-                    // Heights cycle by dok % 7. Colours step by 3 modulo 7, which still visits all
-                    // seven because 3 and 7 are coprime.
+                    // Heights cycle by evSay % 7. Colours step by 3 modulo 7, which still visits
+                    // all seven because 3 and 7 are coprime.
                     var d = new CepheTanim
                     {
                         p = new Vector3(mE.x, 0, mE.y), yon = iyQ.eulerAngles.y,
-                        gen = yUz, yuk = boylar[dok % 7],
-                        renk = dokular[(dok * 3) % 7],
+                        gen = yUz, yuk = boylar[evSay % 7],
+                        renk = duvarRenk[(evSay * 3) % 7],
                         kapi = yUz > 4.5f
                     };
-                    bool dR = dok % 3 == 1;
+                    bool tugla = evSay % 3 == 1;
                     // The cache key is the colour index times two plus the brick flag. IndexOf
-                    // finds the colour because d.renk was read straight from dokular.
-                    int anahtar = Array.IndexOf(dokular, d.renk) * 2 + (dR ? 1 : 0);
-                    if (!doLaYuklu.TryGetValue(anahtar, out var duvarM))
+                    // finds the colour because d.renk was read straight from duvarRenk.
+                    int anahtar = Array.IndexOf(duvarRenk, d.renk) * 2 + (tugla ? 1 : 0);
+                    if (!duvarMatlar.TryGetValue(anahtar, out var duvarM))
                     {
-                        duvarM = dR
+                        duvarM = tugla
                             ? Malzeme.Pbr("brick_wall_006", "2k", 2.4f, true, d.renk, 0f)
                             : Malzeme.Pbr("white_plaster_02", "1k", 2.0f, true, d.renk, 0f);
-                        duvarM.name = (dR ? "Tugla" : "Siva") + anahtar;
-                        doLaYuklu[anahtar] = duvarM;
+                        duvarM.name = (tugla ? "Tugla" : "Siva") + anahtar;
+                        duvarMatlar[anahtar] = duvarM;
                     }
                     float lB = 0;
                     if (e == 0 && s.disA && s.yatay) lB = -aIsi;
                     // A single house open at both ends gets 2, which Cephe reads as both sides.
                     if (e == adet - 1 && s.disB && s.yatay) lB = lB != 0 ? 2f : aIsi;
                     // Every other house gets a facade light.
-                    Cephe(d, duvarM, lB, dok % 2 == 0);
-                    dok++;
+                    Cephe(d, duvarM, lB, evSay % 2 == 0);
+                    evSay++;
                 }
                 if (susAcik)
                     for (float uz = 6f; uz < gen - 3f; uz += 12f)
@@ -720,8 +720,8 @@ public class Sahne : MonoBehaviour {
             // Lamps are placed every 15 m starting at 4 m, staying 3 m clear of the segment end.
             for (float uz = 4f; uz < boy - 3f; uz += 15f)
             {
-                Vector2 ne = s.a + ileri * uz + iy * .72f;
-                Lamba(new Vector3(ne.x, 0, ne.y), si);
+                Vector2 lambaYer = s.a + ileri * uz + iy * .72f;
+                Lamba(new Vector3(lambaYer.x, 0, lambaYer.y), si);
                 float en = uz + 7.5f;
                 // A car or bench goes halfway between lamps, but only if that point is 3.5 m
                 // inside the segment and 2.5 m inside the house row.
@@ -733,7 +733,7 @@ public class Sahne : MonoBehaviour {
                     // bench, and so on. Car colour uses the incremented value. Facing comes from
                     // rnd seeded with 7, so it is the same every run.
                     if (garaj++ % 3 != 1)
-                        Araba(new Vector3(yol.x, 0, yol.y) + iy3 * 1.6f, Quaternion.LookRotation(rnd.NextDouble() < .5 ? ileri3 : -ileri3), isiklar[garaj % isiklar.Length]);
+                        Araba(new Vector3(yol.x, 0, yol.y) + iy3 * 1.6f, Quaternion.LookRotation(rnd.NextDouble() < .5 ? ileri3 : -ileri3), arabaRenk[garaj % arabaRenk.Length]);
                     else
                         Bank(new Vector3(yol.x, 0, yol.y) + iy3 * 2.15f, Quaternion.LookRotation(iy3));
                 }
@@ -761,7 +761,7 @@ public class Sahne : MonoBehaviour {
             Ag.Nesne("PencereAmpul", Ag.Birlestir(pencereAmpul, "PencereAmpul"), pencereMat, susler, Vector3.zero, Quaternion.identity, false);
         }
 
-        Gunluk.Yaz("Mahalle: " + sinirlar.Count + " sinir parcasi, " + dok + " ev, " + lambaTepe.Count + " lamba, " + garaj + " bank/araba");
+        Gunluk.Yaz("Mahalle: " + sinirlar.Count + " sinir parcasi, " + evSay + " ev, " + lambaTepe.Count + " lamba, " + garaj + " bank/araba");
     }
 
     // alçak taş duvar: bloklar, granit kapak, kar şeridi ve aralıklı direkler
@@ -842,7 +842,7 @@ public class Sahne : MonoBehaviour {
             }
         }
         // yatay raylar: en fazla 1m'lik parçalar
-        var induk = demir ? koyuMetal : citBoya;
+        var rayMat = demir ? koyuMetal : citBoya;
         // Rails come in 1 m pieces from 0.3 m to gen − 0.3 m, each a unit-length box scaled to its
         // piece. For gen 3.7 that means three 1 m pieces and a last 0.1 m one.
         for (float u = .3f; u < gen - .3f; u++)
@@ -854,8 +854,8 @@ public class Sahne : MonoBehaviour {
             // Lays the box's x axis, its length, along the fence line.
             var qc = Quaternion.LookRotation(new Vector3(y.x, 0, y.y)) * Quaternion.Euler(0, 90, 0);
             Matrix4x4 M(float yk) => Matrix4x4.TRS(mT + Vector3.up * yk, qc, olcek);
-            ParcaM(citRay, induk, M(gY + (demir ? .7f : .52f)));
-            ParcaM(citRay, induk, M(gY + (demir ? .12f : .16f)));
+            ParcaM(citRay, rayMat, M(gY + (demir ? .7f : .52f)));
+            ParcaM(citRay, rayMat, M(gY + (demir ? .12f : .16f)));
             if (demir) ParcaM(citRayKar, karLit, M(gY + .745f));
         }
     }
@@ -882,8 +882,8 @@ public class Sahne : MonoBehaviour {
         // malzeme başına tek ağ; ışık malzemeleri gölge düşürmez
         foreach (var kp in d)
         {
-            bool disA = kp.Key.shader != Malzeme.Isik;
-            var f = Ag.Nesne(ad + "_" + kp.Key.name, Ag.Birlestir(kp.Value, ad), kp.Key, ebeveyn, Vector3.zero, Quaternion.identity, disA);
+            bool golge = kp.Key.shader != Malzeme.Isik;
+            var f = Ag.Nesne(ad + "_" + kp.Key.name, Ag.Birlestir(kp.Value, ad), kp.Key, ebeveyn, Vector3.zero, Quaternion.identity, golge);
             f.GetComponent<MeshRenderer>().reflectionProbeUsage = ReflectionProbeUsage.Off;
         }
         // Clearing lets the next block start empty; without it the same pieces would be merged
@@ -938,11 +938,11 @@ public class Sahne : MonoBehaviour {
         }
 
         // açık yan cepheler de pencerelenir
-        float[] yan_lila = yan == 2 ? new[] { -1f, 1f } : yan != 0 ? new[] { yan } : new float[0];
+        float[] yanlar = yan == 2 ? new[] { -1f, 1f } : yan != 0 ? new[] { yan } : new float[0];
         // yan 0 means no side windows, ±1 one side, and 2 both sides.
-        for (int g = 0; g < yan_lila.Length; g++)
+        for (int g = 0; g < yanlar.Length; g++)
         {
-            float E = yan_lila[g];
+            float E = yanlar[g];
             Quaternion qE = q * Quaternion.Euler(0, -90 * E, 0);
             // WE starts at that side edge and turns −90° per side. The side windows therefore sit
             // 1.75 m and 5.25 m back along the side wall.
@@ -1453,7 +1453,7 @@ public class Sahne : MonoBehaviour {
         }
     }
 
-    // lamba tepeleri arasında gerilen ışık zincirleri için uç noktalar
+    // cephe önlerindeki çapraz ışık zincirleri için uç noktalar
     readonly List<(Vector3 tepe, Vector3 n)> zincirUcu = new List<(Vector3, Vector3)>();
 
     /// <summary>
@@ -1510,10 +1510,10 @@ public class Sahne : MonoBehaviour {
         foreach (var su in new[] { new Vector3(-7f, 5f, 0), new Vector3(7f, 5f, 0),
                                    new Vector3(0, 5f, -7f), new Vector3(0, 5f, 7f) })
         {
-            var oİç = new GameObject("SusIsik");
-            oİç.transform.SetParent(susler, false);
-            oİç.transform.position = su;
-            var pL = oİç.AddComponent<Light>();
+            var isikO = new GameObject("SusIsik");
+            isikO.transform.SetParent(susler, false);
+            isikO.transform.position = su;
+            var pL = isikO.AddComponent<Light>();
             pL.type = LightType.Point;
             pL.color = new Color(1f, .62f, .45f);
             pL.intensity = 2.2f;
