@@ -1169,10 +1169,9 @@ public class Sahne : MonoBehaviour {
         }
 
         Bounds b = Sinirlar(o);
-        float f = 3.8f / Mathf.Max(.01f, b.size.y);
         // Scaling uses renderer bounds, so the whole model ends up 3.8 m tall. Bounds are re-read
         // after every scale or move because each one shifts them.
-        o.transform.localScale *= f;     // 3.8m boya ölçekle
+        o.transform.localScale *= 3.8f / Mathf.Max(.01f, b.size.y);     // 3.8m boya ölçekle
         b = Sinirlar(o);
         // Puts the base at y = 0 and centres the lamp on p.
         o.transform.position += new Vector3(p.x - b.center.x, -b.min.y, p.z - b.center.z);
