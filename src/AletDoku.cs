@@ -26,9 +26,9 @@ public static class AletDoku {
             float z=yig[y*b+x];
             float h=.86f+n*.025f-iz*.32f+z*.22f;
             byte g=(byte)Mathf.Clamp(h*255f,0,255); px[y*b+x]=new Color32(g,g,g,255);
-            float ad=.34f+z*.35f+iz*.35f+n*.02f;
+            float puruz=.34f+z*.35f+iz*.35f+n*.02f;
             // B=0 keeps this map non-metal. G rises with scratches and wear.
-            a2[y*b+x]=new Color32(255,(byte)Mathf.Clamp(ad*255,0,255),0,255);
+            a2[y*b+x]=new Color32(255,(byte)Mathf.Clamp(puruz*255,0,255),0,255);
         }
         tex.SetPixels32(px); tex.Apply(true); arm.SetPixels32(a2); arm.Apply(true);
         return tex;
@@ -37,8 +37,8 @@ public static class AletDoku {
         var rnd=new System.Random(11);
         var tex=Yeni(b,"Metal",false); arm=Yeni(b,"MetalARM",true);
         var cat=new float[b*b];
-        for(int i=0;i<160;i++){ int cx=rnd.Next(b),cy=rnd.Next(b), ln=8+rnd.Next(60); float t=(float)rnd.NextDouble();
-            for(int k=0;k<ln;k++) cat[cx*b+((cy+k)%b)]=Mathf.Max(cat[cx*b+((cy+k)%b)],t); }
+        for(int i=0;i<160;i++){ int cy=rnd.Next(b),cx=rnd.Next(b), ln=8+rnd.Next(60); float t=(float)rnd.NextDouble();
+            for(int k=0;k<ln;k++) cat[cy*b+((cx+k)%b)]=Mathf.Max(cat[cy*b+((cx+k)%b)],t); }
         // One random value per row gives horizontal brushing.
         var boyl=new float[b]; for(int i=0;i<b;i++) boyl[i]=(float)rnd.NextDouble();
         var px=new Color32[b*b]; var a2=new Color32[b*b];

@@ -128,21 +128,21 @@ public class Arayuz : MonoBehaviour
         // The sort order reuses SN (10), so changing the number of floating-number slots also
         // changes this canvas's sort order.
         tuval.sortingOrder = SN;                 // her şeyin üstünde HUD
-        var sonuc = go.AddComponent<CanvasScaler>();
-        sonuc.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
-        sonuc.referenceResolution = new Vector2(W, H);
+        var olcekleyici = go.AddComponent<CanvasScaler>();
+        olcekleyici.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
+        olcekleyici.referenceResolution = new Vector2(W, H);
         // Scales by a half-and-half blend of width and height against the 1080×1920 portrait
         // reference.
-        sonuc.matchWidthOrHeight = 0.5f;
+        olcekleyici.matchWidthOrHeight = 0.5f;
         var kok = (RectTransform)tuval.transform;
 
         // Kamera alanı açıksa HUD onun altından başlar.
         float camBosluk = kameraAlani ? 594f : 297.6f;
         ustY = camBosluk;
         float sagKenar = 530.4f;
-        const float ustBosluk = 16f;
+        const float araBosluk = 16f;
         // Counter column width. Example: 530.4 - 16 - 97.2 = 417.2.
-        SOL_G = sagKenar - ustBosluk - SOL;
+        SOL_G = sagKenar - araBosluk - SOL;
         sayacUstOran = (camBosluk + SAYAC_Y) / H;
         // Bottom of the detailed HUD. Example: (297.6 + 662) / 1920 ≈ 0.4998 without the camera
         // area, 0.654 with it.
@@ -289,13 +289,13 @@ public class Arayuz : MonoBehaviour
         // Uçan top ve çarpınca kalan kartopu ayrı katmanlar.
         var kartopuDoku = Dokular.Kartopu(512);
         // One sprite each is shared by all three slots.
-        Sprite kardopu = Sprite.Create(kartopuDoku, new Rect(0, 0, kartopuDoku.width, kartopuDoku.height), new Vector2(0.5f, 0.5f));
+        Sprite sprKartopu = Sprite.Create(kartopuDoku, new Rect(0, 0, kartopuDoku.width, kartopuDoku.height), new Vector2(0.5f, 0.5f));
         Sprite sprLeke = Sprite.Create(Dokular.Leke(128, 0.9f, "KartopuTop"), new Rect(0, 0, 128, 128), new Vector2(0.5f, 0.5f));
         // Three slots; the kartopu arrays and loops all assume this count.
         for (int i = 0; i < 3; i++) {
             kartopu[i] = new GameObject("KartopuLeke" + i).AddComponent<Image>();
             kartopu[i].transform.SetParent(kok, false);
-            kartopu[i].sprite = kardopu;
+            kartopu[i].sprite = sprKartopu;
             kartopu[i].raycastTarget = false;
             kartopu[i].rectTransform.anchorMin = kartopu[i].rectTransform.anchorMax = new Vector2(0, 1);
             kartopu[i].rectTransform.sizeDelta = new Vector2(640, 640);
@@ -477,7 +477,7 @@ public class Arayuz : MonoBehaviour
         if (destekT > 0) {
             destekT = Mathf.Max(0, destekT - dt);
             float u = destekT / 0.8f;
-            // Over 0.8 s the scale swells by up to 18% and settles back to 1.
+            // Over 0.8 s the scale swells by about 10% (0.18 · u · sin πu) and settles back to 1.
             float ol = 1f + 0.18f * Mathf.Sin(u * Mathf.PI) * u;
             destekKok.localScale = new Vector3(ol, ol, 1);
             destekHalka.color = Color.Lerp(new Color(1f, 0.8f, 0.3f), new Color(1f, 1f, 0.85f), u);
@@ -501,11 +501,11 @@ public class Arayuz : MonoBehaviour
         var sol = YaziSol("Kostek", kok, 0, 0, 26, new Color(1f, 0.45f, 0.4f), "KÖSTEK");
         sol.rectTransform.anchorMax = new Vector2(0, 1);
         sol.rectTransform.offsetMin = new Vector2(0, sol.rectTransform.offsetMin.y);
-        sol.rectTransform.offsetMax = new Vector2(LISTE_SATIR, sol.rectTransform.offsetMax.y);
+        sol.rectTransform.offsetMax = new Vector2(100, sol.rectTransform.offsetMax.y);
         var sag = YaziSol("Yardim", kok, 0, 0, 26, new Color(0.5f, 1f, 0.6f), "YARDIM");
         sag.alignment = TextAnchor.MiddleRight;
         sag.rectTransform.anchorMin = new Vector2(1, 1);
-        sag.rectTransform.offsetMin = new Vector2(-LISTE_SATIR, sag.rectTransform.offsetMin.y);
+        sag.rectTransform.offsetMin = new Vector2(-100, sag.rectTransform.offsetMin.y);
         sag.rectTransform.offsetMax = new Vector2(0, sag.rectTransform.offsetMax.y);
 
         var zemin = new GameObject("Zemin").AddComponent<Image>();
@@ -574,7 +574,7 @@ public class Arayuz : MonoBehaviour
     void HediyeListesiKur(RectTransform kok, Vector2 solUst) {
         var v = Ayarlar.V;
         // Sol yarı köstek (kar ekleyen), sağ yarı yardım (kar eriten) hediyeleri.
-        Color kosbeg = new Color(1f, 0.42f, 0.36f), olu = new Color(0.45f, 1f, 0.55f);
+        Color kostekRenk = new Color(1f, 0.42f, 0.36f), yardimRenk = new Color(0.45f, 1f, 0.55f);
         var satirlar = new[] {
             (Hediye.KarYagdir, "Kar yağdır", "+" + Kisa(v.karYagdirKg), new Color(0.55f, 0.78f, 1f), Color.white,
                 Hediye.Tuz, "Tuz serp", "−" + Kisa(v.tuzKg), new Color(0.95f, 0.95f, 0.98f), new Color(0.2f, 0.75f, 0.4f)),
@@ -601,8 +601,8 @@ public class Arayuz : MonoBehaviour
         zemin.sprite = YuvarlakKose(); zemin.type = Image.Type.Sliced;
         zemin.color = new Color(0.02f, 0.04f, 0.09f, 0.62f);
         Doldur(zemin.rectTransform);
-        YaziSol("Kostek", listeKok, 14, -6, 34, kosbeg, "KÖSTEK");
-        var yar = YaziSol("Yardim", listeKok, 14, -6, 34, olu, "YARDIM");
+        YaziSol("Kostek", listeKok, 14, -6, 34, kostekRenk, "KÖSTEK");
+        var yar = YaziSol("Yardim", listeKok, 14, -6, 34, yardimRenk, "YARDIM");
         yar.alignment = TextAnchor.MiddleRight;
         yar.rectTransform.offsetMax = new Vector2(-14, yar.rectTransform.offsetMax.y);
         var ayirici = new GameObject("Ayirici").AddComponent<Image>();
@@ -612,7 +612,7 @@ public class Arayuz : MonoBehaviour
         var ar = ayirici.rectTransform;
         ar.anchorMin = ar.anchorMax = new Vector2(0.5f, 1);
         ar.pivot = new Vector2(0.5f, 1);
-        ar.anchoredPosition = new Vector2(0, -50);
+        ar.anchoredPosition = new Vector2(0, -LISTE_UST);
         ar.sizeDelta = new Vector2(2, satirlar.Length * LISTE_SATIR);
 
         // Card 2i is the row's left (adding) half and 2i+1 its right (removing) half.
@@ -620,8 +620,8 @@ public class Arayuz : MonoBehaviour
         for (int i = 0; i < satirlar.Length; i++) {
             var s = satirlar[i];
             float y0 = -(LISTE_UST + i * LISTE_SATIR);
-            kartlar[i * 2]     = Yarim(s.Item1, s.Item2, s.Item3, s.Item4, s.Item5, kosbeg, y0, false);
-            kartlar[i * 2 + 1] = Yarim(s.Item6, s.Item7, s.Item8, s.Item9, s.Item10, olu, y0, true);
+            kartlar[i * 2]     = Yarim(s.Item1, s.Item2, s.Item3, s.Item4, s.Item5, kostekRenk, y0, false);
+            kartlar[i * 2 + 1] = Yarim(s.Item6, s.Item7, s.Item8, s.Item9, s.Item10, yardimRenk, y0, true);
         }
 
         listeGrup = listeKok.gameObject.AddComponent<CanvasGroup>();
@@ -734,7 +734,7 @@ public class Arayuz : MonoBehaviour
         // In the simple layout the badge sits by the top edge, otherwise 452 px under the
         // counter's top.
         var konum = sade ? new Vector2(SOL, -(ust - 2)) : new Vector2(SOL, -(ust + SAYAC_Y + 452f));
-        otoKok = Kutu("Otomatik", kok, konum, new Vector2(212, LISTE_UST));
+        otoKok = Kutu("Otomatik", kok, konum, new Vector2(212, 50));
         Doldur(Gorunum.Resim(otoKok, "Panel", Gorunum.Hap(), Color.white, true).rectTransform);
         Yazi("OtomatikYazi", otoKok, -4f, 32, new Color(0.82f, 0.92f, 1f), "OTOMATİK").alignment = TextAnchor.MiddleCenter;
         otoGrup = otoKok.gameObject.AddComponent<CanvasGroup>();
@@ -780,10 +780,10 @@ public class Arayuz : MonoBehaviour
         biRozet = Gorunum.Resim(biSatir, "Rozet", ArayuzResim.Daire(), Color.white, false);
         biRozet.rectTransform.anchorMin = biRozet.rectTransform.anchorMax = new Vector2(0.5f, 0.5f);
         biRozet.rectTransform.sizeDelta = new Vector2(96, 96);
-        var b1 = Gorunum.Resim(biRozet.transform, "Ic", ArayuzResim.Daire(), Color.white, false);
-        b1.rectTransform.anchorMin = Vector2.zero; b1.rectTransform.anchorMax = Vector2.one;
-        b1.rectTransform.offsetMin = new Vector2(6, 6); b1.rectTransform.offsetMax = new Vector2(-6, -6);
-        biHarf = Yazi("Harf", b1.transform as RectTransform, 0, 56, Color.white, "");
+        var ic = Gorunum.Resim(biRozet.transform, "Ic", ArayuzResim.Daire(), Color.white, false);
+        ic.rectTransform.anchorMin = Vector2.zero; ic.rectTransform.anchorMax = Vector2.one;
+        ic.rectTransform.offsetMin = new Vector2(6, 6); ic.rectTransform.offsetMax = new Vector2(-6, -6);
+        biHarf = Yazi("Harf", ic.transform as RectTransform, 0, 56, Color.white, "");
         biHarf.rectTransform.anchorMin = Vector2.zero; biHarf.rectTransform.anchorMax = Vector2.one;
         biHarf.rectTransform.offsetMax = biHarf.rectTransform.offsetMin = Vector2.zero;
         biHarf.alignment = TextAnchor.MiddleCenter;
@@ -957,8 +957,8 @@ public class Arayuz : MonoBehaviour
         }
 
         // Alt kenarda parlak çizgi.
-        var yol = Gorunum.Resim(alanKok, "CizgiParilti", beyaz, new Color(0.6f, 0.85f, 1f, 0.45f), false);
-        var pr = yol.rectTransform;
+        var parilti = Gorunum.Resim(alanKok, "CizgiParilti", beyaz, new Color(0.6f, 0.85f, 1f, 0.45f), false);
+        var pr = parilti.rectTransform;
         pr.anchorMin = new Vector2(0, 0); pr.anchorMax = new Vector2(1, 0);
         pr.pivot = new Vector2(0.5f, 0.5f); pr.sizeDelta = new Vector2(80, 34); pr.anchoredPosition = Vector2.zero;
         var cizgi = Gorunum.Resim(alanKok, "Cizgi", null, new Color(0.9f, 0.97f, 1f, 0.95f), false);
@@ -1161,7 +1161,7 @@ public class Arayuz : MonoBehaviour
         SadeYazi(olay, -300, 44);
         olay.resizeTextMaxSize = 44; olay.resizeTextMinSize = 30;
         var olayRt = olay.rectTransform;
-        olayRt.offsetMin = new Vector2(SAYAC_Y, olayRt.offsetMin.y);
+        olayRt.offsetMin = new Vector2(70, olayRt.offsetMin.y);
         olayRt.offsetMax = new Vector2(-70, olayRt.offsetMax.y);
         olay.verticalOverflow = VerticalWrapMode.Truncate;
         Gorunum.Cizgi(sayi, 6f, 9f);
@@ -1506,18 +1506,18 @@ public class Arayuz : MonoBehaviour
 
     public void Kartopu() {
         // Boş yuva yoksa en eski kartopu yeniden kullanılır.
-        int bos = 0; float maxt = -1f;
+        int yuva = 0; float maxt = -1f;
         for (int i = 0; i < 3; i++) {
-            if (kartopuT[i] < 0) { bos = i; maxt = -2f; break; }
-            if (kartopuT[i] > maxt) { maxt = kartopuT[i]; bos = i; }
+            if (kartopuT[i] < 0) { yuva = i; maxt = -2f; break; }
+            if (kartopuT[i] > maxt) { maxt = kartopuT[i]; yuva = i; }
         }
-        kartopuT[bos] = 0f;
+        kartopuT[yuva] = 0f;
         // Hedef HUD'un altında, ekranın alt yarısında rastgele.
         float hudLimit = hudAlt + 0.02f + 0.175f;
-        kartopuHedef[bos] = new Vector2(Random.Range(330f, 750f), -Random.Range(Mathf.Max(hudLimit, 0.56f), Mathf.Max(hudLimit + 0.03f, 0.74f)) * H);
+        kartopuHedef[yuva] = new Vector2(Random.Range(330f, 750f), -Random.Range(Mathf.Max(hudLimit, 0.56f), Mathf.Max(hudLimit + 0.03f, 0.74f)) * H);
         // En son atılan en üstte çizilsin
-        ((RectTransform)kartopu[bos].transform).SetAsLastSibling();
-        ((RectTransform)kartopuTop[bos].transform).SetAsLastSibling();
+        ((RectTransform)kartopu[yuva].transform).SetAsLastSibling();
+        ((RectTransform)kartopuTop[yuva].transform).SetAsLastSibling();
     }
 
     public bool KartopuGorunur { get { foreach (var t in kartopuT) if (t >= 0) return true; return false; } }
@@ -1642,35 +1642,35 @@ public class Arayuz : MonoBehaviour
     void KartopuKare(int i, float dt) {
         if (kartopuT[i] < 0) return;
         kartopuT[i] += dt;
-        var leke = kartopuTop[i];
-        var noel = kartopu[i];
+        var top = kartopuTop[i];
+        var leke = kartopu[i];
         // Flight lasts 0.28 s. The ball rises from 140 px below the target and grows from 30 to
         // 260 px, faster near the end because of e².
         if (kartopuT[i] < 0.28f) {   // uçuş: top büyüyerek hedefe gelir
             float e = kartopuT[i] / 0.28f;
-            leke.enabled = true; noel.enabled = false;
-            leke.rectTransform.anchoredPosition = kartopuHedef[i] + new Vector2(0, (1 - e) * -140);
+            top.enabled = true; leke.enabled = false;
+            top.rectTransform.anchoredPosition = kartopuHedef[i] + new Vector2(0, (1 - e) * -140);
             float boy = Mathf.Lerp(30f, 260f, e * e);
-            leke.rectTransform.sizeDelta = new Vector2(boy, boy);
+            top.rectTransform.sizeDelta = new Vector2(boy, boy);
         } else {   // çarpış: kartopu ses ile belirir, sarkar, sonra erir
             // The enabled check makes the impact sound and the random tilt happen once per throw.
-            if (!noel.enabled) { noel.enabled = true;
+            if (!leke.enabled) { leke.enabled = true;
                 Oyun.O.ses.Cal(Oyun.O.ses.kartopu, 0.9f, Random.Range(0.92f, 1.06f));
-                noel.rectTransform.localRotation = Quaternion.Euler(0, 0, Random.Range(-25f, 25f)); }
-            leke.enabled = false;
+                leke.rectTransform.localRotation = Quaternion.Euler(0, 0, Random.Range(-25f, 25f)); }
+            top.enabled = false;
             float t = kartopuT[i] - 0.28f;
             // The splat slides 18 px/s for 2 s, then accelerates. At 2.8 s it is 36 + 0.64 × 900 =
             // 612 px below the target.
             float sarkma = t < 2f ? t * 18f : 36f + (t - 2f) * (t - 2f) * 900f;
-            noel.rectTransform.anchoredPosition = kartopuHedef[i] + new Vector2(0, -sarkma);
+            leke.rectTransform.anchoredPosition = kartopuHedef[i] + new Vector2(0, -sarkma);
             float ez = t < 0.12f ? Mathf.Lerp(0.82f, 1.04f, t / 0.12f) : Mathf.Lerp(1.04f, 1f, Mathf.Clamp01((t - 0.12f) / 0.2f));
             // X and Y scale are reciprocal, so the squash keeps the area.
-            noel.rectTransform.localScale = new Vector3(ez, 1f / ez, 1);
+            leke.rectTransform.localScale = new Vector3(ez, 1f / ez, 1);
             float a = t < 2f ? 1 : Mathf.Clamp01(1 - (t - 2f) / 0.8f);
-            noel.color = new Color(1, 1, 1, a);
+            leke.color = new Color(1, 1, 1, a);
             // The slot is freed 2.8 s after impact (3.08 s after the throw), once the 0.8 s fade
             // is done.
-            if (t > 2.8f) { noel.enabled = false; kartopuT[i] = -1f; }
+            if (t > 2.8f) { leke.enabled = false; kartopuT[i] = -1f; }
         }
     }
 }

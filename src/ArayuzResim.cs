@@ -58,29 +58,29 @@ public static class ArayuzResim
             // Gövde.
             float govDist = Kutu(u - 0.5f, v - 0.36f, 0.33f, 0.25f, 0.04f);
             // Kapak.
-            float patDist = Kutu(u - 0.5f, v - 0.66f, 0.38f, 0.08f, 0.03f);
+            float kapakDist = Kutu(u - 0.5f, v - 0.66f, 0.38f, 0.08f, 0.03f);
             // Converts distance into a one-pixel edge. With b=128 a pixel on the edge gets alpha
             // 0.5, and half a pixel inside gets 1.
             float govA = Mathf.Clamp01(0.5f - govDist / adim);
-            float patA = Mathf.Clamp01(0.5f - patDist / adim);
+            float kapakA = Mathf.Clamp01(0.5f - kapakDist / adim);
             // Shading runs from 0.78 at the bottom to 1.08 at v=0.62. Lerp clamps above that
             // point.
             Color govdeRen = govde * Mathf.Lerp(0.78f, 1.08f, v / 0.62f);
-            Color patRen = govde * 1.15f;
+            Color kapakRen = govde * 1.15f;
             // Dikey şerit ikisinin üstünde.
             float sDist = Mathf.Abs(u - 0.5f) - 0.065f;
             float sA = Mathf.Clamp01(0.5f - sDist / adim);
             govdeRen = Color.Lerp(govdeRen, serit * 0.95f, sA);
-            patRen = Color.Lerp(patRen, serit, sA);
+            kapakRen = Color.Lerp(kapakRen, serit, sA);
             // Draw order is body, lid, bow, then knot; each layer covers the ones before it.
             p = AlfaUst(p, govdeRen, govA);
-            p = AlfaUst(p, patRen, patA);
+            p = AlfaUst(p, kapakRen, kapakA);
             // Fiyonk (çift elips + düğüm).
             float lDist = Elips(u - 0.38f, v - 0.80f, 0.14f, 0.075f, 0.5f);
             float rDist = Elips(u - 0.62f, v - 0.80f, 0.14f, 0.075f, -0.5f);
             float fA = Mathf.Clamp01(0.5f - Mathf.Min(lDist, rDist) / adim);
-            float dyA = Mathf.Sqrt((u - 0.5f) * (u - 0.5f) + (v - 0.76f) * (v - 0.76f)) - 0.05f;
-            float knotA = Mathf.Clamp01(0.5f - dyA / adim);
+            float dyDist = Mathf.Sqrt((u - 0.5f) * (u - 0.5f) + (v - 0.76f) * (v - 0.76f)) - 0.05f;
+            float knotA = Mathf.Clamp01(0.5f - dyDist / adim);
             p = AlfaUst(p, serit * 1.05f, fA);
             p = AlfaUst(p, serit * 0.80f, knotA);
             ps[y * b + x] = p;

@@ -182,8 +182,8 @@ public class GeriSayimGorunum {
             govde.anchoredPosition = new Vector2(
                 Mathf.Sin(t * 95f) * sars, Mathf.Cos(t * 83f) * sars * 0.5f);
             // Scale holds at 1 while shaking. At t = 0.25, a ≈ 0.357, so (a - 0.36) / 0.64 is
-            // slightly negative and Lerp clamps it to 1; growth to 1.35 then starts without a
-            // jump.
+            // slightly negative and Lerp clamps it to 0, giving scale 1; growth to 1.35 then
+            // starts without a jump.
             govde.localScale = Vector3.one * (t < 0.25f ? 1f
                 : Mathf.Lerp(1f, 1.35f, (a - 0.36f) / 0.64f));
             halka.color = Color.Lerp(Buz, new Color(0.7f, 0.85f, 1f), a);
