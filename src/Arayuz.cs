@@ -1466,7 +1466,6 @@ public class Arayuz : MonoBehaviour
         // Points with z ≤ 0, such as those behind the camera in a world-to-screen projection, are
         // skipped.
         if (ekran.z <= 0) return;
-        var scaler = tuval.GetComponent<CanvasScaler>();
         // The canvas's own scale factor, which blends width and height half and half. Example: on
         // a 540x960 screen, olcek is 0.5, so screen y 480 becomes canvas y 960.
         float olcek = tuval.scaleFactor;   // ekran pikselinden canvas birimine
