@@ -1515,8 +1515,8 @@ public class Arayuz : MonoBehaviour
         float hudLimit = hudAlt + 0.02f + 0.175f;
         kartopuHedef[yuva] = new Vector2(Random.Range(330f, 750f), -Random.Range(Mathf.Max(hudLimit, 0.56f), Mathf.Max(hudLimit + 0.03f, 0.74f)) * H);
         // En son atılan en üstte çizilsin
-        ((RectTransform)kartopu[yuva].transform).SetAsLastSibling();
-        ((RectTransform)kartopuTop[yuva].transform).SetAsLastSibling();
+        kartopu[yuva].transform.SetAsLastSibling();
+        kartopuTop[yuva].transform.SetAsLastSibling();
     }
 
     public bool KartopuGorunur { get { foreach (var t in kartopuT) if (t >= 0) return true; return false; } }
