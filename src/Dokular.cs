@@ -154,7 +154,7 @@ public static class Dokular {
         // it instead of toward black.
         for (int e = 0; e < renk.Length; e++)
             renk[e] = new Color(0.05f, 0.12f, 0.06f, 0f);
-        System.Action<float, float, float, float, float, Color> D =
+        System.Action<float, float, float, float, float, Color> Ciz =
             (x0, y0, x1, y1, kal, col) => {
                 // About 1.5 stamps per pixel of length make the stamps overlap. The +1 keeps n at
                 // least 1, so a zero-length segment cannot divide by zero below.
@@ -164,10 +164,10 @@ public static class Dokular {
                     float bs = (float)s / n;
                     float bx = Mathf.Lerp(x0, x1, bs) * boy, by = Mathf.Lerp(y0, y1, bs) * boy;
                     float kb = kal * boy * (1f - bs * 0.5f);   // uca doğru incelir
-                    int si = Mathf.FloorToInt(bx - kb - 1), se = Mathf.CeilToInt(bx + kb + 1);
-                    int sj = Mathf.FloorToInt(by - kb - 1), sy = Mathf.CeilToInt(by + kb + 1);
-                    for (int j = sj; j <= sy; j++)
-                        for (int i = si; i <= se; i++) {
+                    int i0 = Mathf.FloorToInt(bx - kb - 1), i1 = Mathf.CeilToInt(bx + kb + 1);
+                    int j0 = Mathf.FloorToInt(by - kb - 1), j1 = Mathf.CeilToInt(by + kb + 1);
+                    for (int j = j0; j <= j1; j++)
+                        for (int i = i0; i <= i1; i++) {
                             if (i < 0 || j < 0 || i >= boy || j >= boy) continue;
                             float d = Mathf.Sqrt((i + 0.5f - bx) * (i + 0.5f - bx)
                                                + (j + 0.5f - by) * (j + 0.5f - by));
@@ -182,7 +182,7 @@ public static class Dokular {
                 }
             };
         // Ana gövde ve yana uzanan dallar
-        D(0.5f, 0f, 0.5f, 0.97f, 0.012f, new Color(0.22f, 0.15f, 0.09f));
+        Ciz(0.5f, 0f, 0.5f, 0.97f, 0.012f, new Color(0.22f, 0.15f, 0.09f));
         for (int k = 0; k < 9; k++) {
             float cy = 0.08f + k * 0.095f;
             float yon = k % 2 == 0 ? 1f : -1f;
@@ -190,8 +190,8 @@ public static class Dokular {
             // the branch ends at (0.844, 0.269).
             float uz = 0.36f * (1f - cy * 0.55f);
             float cx = 0.5f + yon * uz;
-            float ux = cy + uz * 0.55f;
-            D(0.5f, cy, cx, ux, 0.006f, new Color(0.2f, 0.14f, 0.08f));
+            float uy = cy + uz * 0.55f;
+            Ciz(0.5f, cy, cx, uy, 0.006f, new Color(0.2f, 0.14f, 0.08f));
         }
         // Yaprak kümeleri: dal uçlarının yeşili
         for (int k = 0; k < 2600; k++) {
@@ -214,7 +214,7 @@ public static class Dokular {
             float d2 = (0.55f + (float)rng.NextDouble() * 0.45f);
             var c = new Color(0.06f * d2, (0.24f + 0.1f *
                         (float)rng.NextDouble()) * d2, 0.11f * d2);
-            D(px, py, px + Mathf.Cos(a2) * r2, py + Mathf.Sin(a2) * r2 * 0.8f,
+            Ciz(px, py, px + Mathf.Cos(a2) * r2, py + Mathf.Sin(a2) * r2 * 0.8f,
               0.0028f, c);
         }
         t.SetPixels(renk);
@@ -228,7 +228,7 @@ public static class Dokular {
     public static Texture2D Kartopu(int boy) {
         var t = Yeni(boy, boy, "KartopuLeke");
         var px = new Color32[boy * boy];
-        var yRak = new float[boy * boy];
+        var yukseklik = new float[boy * boy];
         var rng = new System.Random(11);
         // Tümsek tohumları: ana top + kümelenmiş alt toplar + dış damlacıklar
         var tum = new System.Collections.Generic.List<Vector3>();     // (x,y,kalınlık)
@@ -258,20 +258,20 @@ public static class Dokular {
                     r += tt.z * tt.z / (dx * dx + dy * dy + 1e-5f);
                 }
                 float gur = Gur(u * 9f, v * 9f, 4);   // pütür
-                yRak[j * boy + i] = Mathf.Clamp01(
+                yukseklik[j * boy + i] = Mathf.Clamp01(
                     (r - 0.9f) * 0.5f + (gur - 0.5f) * 0.35f);
             }
         // Yüzey eğiminden gölge ve ince kısımların kararması
         for (int j = 0; j < boy; j++)
             for (int i = 0; i < boy; i++) {
                 int k = j * boy + i;
-                float h = yRak[k];
+                float h = yukseklik[k];
                 float alfa = Mathf.SmoothStep(0, 1, Mathf.Clamp01(h * 6f));
                 // At the borders the index is clamped, so the difference becomes one-sided there.
-                float hx = yRak[j * boy + Mathf.Min(boy - 1, i + 1)]
-                         - yRak[j * boy + Mathf.Max(0, i - 1)];
-                float hy = yRak[Mathf.Min(boy - 1, j + 1) * boy + i]
-                         - yRak[Mathf.Max(0, j - 1) * boy + i];
+                float hx = yukseklik[j * boy + Mathf.Min(boy - 1, i + 1)]
+                         - yukseklik[j * boy + Mathf.Max(0, i - 1)];
+                float hy = yukseklik[Mathf.Min(boy - 1, j + 1) * boy + i]
+                         - yukseklik[Mathf.Max(0, j - 1) * boy + i];
                 float n = Mathf.Clamp(0.95f + (-hx * 0.5f + hy * 0.8f) * 5f, 0.78f, 1.04f);
                 // This noise uses pixel coordinates, so its grain scale depends on boy, unlike the
                 // u,v-based noise above.
@@ -307,7 +307,7 @@ public static class Dokular {
             float bukum = ((float)rng.NextDouble() - 0.5f) * 0.004f;
             int uz = 40 + rng.Next(260);
             float guc = 0.3f + (float)rng.NextDouble() * 0.7f;
-            for (int ad = 0; ad < uz; ad++) {
+            for (int adim = 0; adim < uz; adim++) {
                 yon += bukum;
                 x += Mathf.Cos(yon); y += Mathf.Sin(yon);
                 // C# % keeps the sign of a negative operand, so boy is added before the second %
@@ -315,7 +315,7 @@ public static class Dokular {
                 int ix = ((int)x % boy + boy) % boy, iy = ((int)y % boy + boy) % boy;
                 // The strength rises from zero at the start of a line to its peak halfway and
                 // fades back to zero at the end.
-                float silik = Mathf.Sin(ad / (float)uz * Mathf.PI);
+                float silik = Mathf.Sin(adim / (float)uz * Mathf.PI);
                 // Max keeps crossing lines from summing past the strongest one.
                 ham[iy * boy + ix] = Mathf.Max(ham[iy * boy + ix], guc * silik);
             }

@@ -127,10 +127,10 @@ public static class Harita
                             var s = new Sinir { a = a, b = b, n = k.n, yatay = k.yatay };
                             // These test whether the walkable area continues 0.2 m past each end,
                             // on the outer side, which marks an open corner.
-                            Vector2 orta2 = a - t2 * 0.2f + k.n * 0.1f;
-                            Vector2 orta3 = b + t2 * 0.2f + k.n * 0.1f;
-                            s.disA = Yurunur(orta2.x, orta2.y);
-                            s.disB = Yurunur(orta3.x, orta3.y);
+                            Vector2 disNoktaA = a - t2 * 0.2f + k.n * 0.1f;
+                            Vector2 disNoktaB = b + t2 * 0.2f + k.n * 0.1f;
+                            s.disA = Yurunur(disNoktaA.x, disNoktaA.y);
+                            s.disB = Yurunur(disNoktaB.x, disNoktaB.y);
                             list.Add(s);
                             acik = float.NaN;
                         }
@@ -146,15 +146,15 @@ public static class Harita
         var list = new List<(Vector4, bool, float)>();
         // Crosswalks start 0.6 m beyond Ana Cadde's sidewalk edge and are 2.5 m deep. For Bati
         // Sokak this gives x -47.75..-42.25, z 5.6..8.1.
-        float kapi = Sokaklar[0].Yari;
+        float anaKenar = Sokaklar[0].Yari;
         // Bati ve Dogu sokaklarinin ana caddenin kuzey ve guney kenarindaki gecisleri
         foreach (int s in new[] { 1, 2 })
         {
-            var z = Sokaklar[s];
+            var sokak = Sokaklar[s];
             // The Vector4 is (xMin, zMin, xMax, zMax). The flag is true for crosswalks across the
             // north–south streets, and merkez is that street's centerline.
-            list.Add((new Vector4(z.merkez - z.yolYari, kapi + 0.6f, z.merkez + z.yolYari, kapi + 3.1f), true, z.merkez));
-            list.Add((new Vector4(z.merkez - z.yolYari, -kapi - 3.1f, z.merkez + z.yolYari, -kapi - 0.6f), true, z.merkez));
+            list.Add((new Vector4(sokak.merkez - sokak.yolYari, anaKenar + 0.6f, sokak.merkez + sokak.yolYari, anaKenar + 3.1f), true, sokak.merkez));
+            list.Add((new Vector4(sokak.merkez - sokak.yolYari, -anaKenar - 3.1f, sokak.merkez + sokak.yolYari, -anaKenar - 0.6f), true, sokak.merkez));
         }
         var kuz = Sokaklar[3];
         list.Add((new Vector4(kuz.merkez - kuz.yolYari, MEYDAN + 0.6f, kuz.merkez + kuz.yolYari, MEYDAN + 3.1f), true, kuz.merkez));

@@ -781,7 +781,7 @@ public partial class Pist : MonoBehaviour
                     }
                 }
                 // The cap never lowers a cell already above it.
-                int yeni = Mathf.Clamp(d[k] + degis, 0, Mathf.Max(tavanB, (int)d[k]));
+                int yeni = Mathf.Clamp(d[k] + degis, 0, Mathf.Max(tavanB, d[k]));
                 // A decrease removes at most what the avalanche added, so snow that was there
                 // before stays.
                 if (degis < 0) yeni = Mathf.Max(yeni, d[k] - cigEk[k]);

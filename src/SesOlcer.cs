@@ -7,7 +7,7 @@ public class SesOlcer : MonoBehaviour
     public static SesOlcer O;
     // Oyun sesi yaklaşık -1 dBFS'i aşmaz; aşan örnekler sınırlanır.
     public static bool Sinirla = true;
-    // Sadece eşiği aşan örnekleri küçült; yüksek tepelerde yumuşak soft-knee kullanılır.
+    // Soft-knee 0.8'de, eşiğin altında başlar; tepeden sonra bırakma kazancı bir süre düşük tutar.
     private const float ESIK = 0.89f;
     private float kazanc = 1f;
     private float birakma;

@@ -37,20 +37,20 @@ public partial class Pist
         // gürültü ofsetleri
         float ga = 13.7f, gb = 41.2f;
 
-        for (int g = 0; g < NZ; g++)
+        for (int j = 0; j < NZ; j++)
         {
-            float wz = Min.y + g * HUCRE;
+            float wz = Min.y + j * HUCRE;
             for (int i = 0; i < NX; i++)
             {
                 float wx = Min.x + i * HUCRE;
                 if (!Harita.Yurunur(wx, wz))
                     continue;
 
-                int k = g * NX + i;
+                int k = j * NX + i;
                 maske[k] = 1;
                 maskeHucre++;
-                sutunSay[i]++; satirSay[g]++;
-                karoAktif[(g / KARO) * KX + i / KARO] = true;
+                sutunSay[i]++; satirSay[j]++;
+                karoAktif[(j / KARO) * KX + i / KARO] = true;
 
                 float t1 = Mathf.PerlinNoise(ga + wx * 0.16f, gb + wz * 0.16f) - 0.5f;
                 float t2 = Mathf.PerlinNoise(ga + 30f + wx * 0.45f, gb + 11f + wz * 0.45f) - 0.5f;
