@@ -57,8 +57,7 @@ public static class Harita
         bool meydan = MeydanRect.Contains(new Vector2(x, z));
         foreach (var s in Sokaklar)
         {
-            var r = s.Dikdortgen;
-            if (!r.Contains(new Vector2(x, z))) continue;
+            if (!s.Dikdortgen.Contains(new Vector2(x, z))) continue;
             // This is the distance from the centerline. Up to yolYari it is roadway; beyond that,
             // up to Yari, it is sidewalk.
             float yan = Mathf.Abs((s.xEkseni ? z : x) - s.merkez);

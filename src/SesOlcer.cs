@@ -86,7 +86,7 @@ public class SesOlcer : MonoBehaviour
         }
     }
 
-    public (float dbRms, float dbTepe, float dbSinirdanOnce, long kirpik, float cutBlokOrani) Oku()
+    public (float dbRms, float dbTepe, float dbSinirdanOnce, long kirpik, float sinirliCerceveOrani) Oku()
     {
         lock (kilit)
         {
