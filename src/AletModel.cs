@@ -19,7 +19,7 @@ public class AletModel
     /// </summary>
     static readonly Vector3 EL = new Vector3(0, 1.02f, -1.62f);
 
-    static Material kirmizi, mavi, sari, turuncu, siyahPl, celik, ahsap, kirmiziPl, altin, lastik, galvaniz,
+    static Material kirmizi, yesil, sari, turuncu, siyahPl, celik, ahsap, kirmiziPl, altin, lastik, galvaniz,
                     farMat;
     static bool hazir;
 
@@ -34,7 +34,7 @@ public class AletModel
         Texture2D metB = AletDoku.Metal(256, out Texture2D metA);
 
         kirmizi  = Pl(asinB, asinA, new Color(0.78f, 0.06f, 0.04f));
-        mavi     = Pl(abanB, abanA, new Color(0.14f, 0.62f, 0.24f));
+        yesil    = Pl(abanB, abanA, new Color(0.14f, 0.62f, 0.24f));
         sari     = Pl(abanB, abanA, new Color(1.0f, 0.78f, 0.08f));
         kirmiziPl= Pl(asinB, asinA, new Color(0.92f, 0.12f, 0.10f));
         turuncu  = Pl(asinB, asinA, new Color(0.95f, 0.36f, 0.04f));
@@ -144,7 +144,7 @@ public class AletModel
                 Vector3 yE = new Vector3(0, KurekY(1f, oyC) + (oyC ? 0.030f : 0.050f), -deC + 0.02f);
                 Vector3 seE = (EL - yE).normalized;
                 P("Yuva", Boru(yE - seE * 0.030f, yE + seE * (oyC ? 0.080f : 0.160f), oyC ? 0.024f : 0.030f,
-                               oyC ? 0.016f : 0.022f, 18, true), oyC ? sari : mavi, false);
+                               oyC ? 0.016f : 0.022f, 18, true), oyC ? sari : yesil, false);
                 if (oyC)
                     P("Sap", Boru(yE, EL + seE * 0.50f, 0.0125f, 0.0125f, 16, true), kirmiziPl, false);
                 else
@@ -359,7 +359,7 @@ public class AletModel
             {
                 bool oy = tur == Alet.Oyuncak;
                 float daGen = oy ? 0.24f : 0.43f;
-                Material am = oy ? sari : mavi;
+                Material am = oy ? sari : yesil;
                 System.Func<float, float, Vector3> lev =
                     (u, v) => new Vector3((u - 0.5f) * gen * Mathf.Lerp(1f, 0.9f, v),
                         KurekY(v, oy) + 0.020f * Mathf.Pow(Mathf.Abs(u - 0.5f) * 2f, 4f) * (oy ? 0.6f : 1f),

@@ -253,7 +253,7 @@ public class Efektler : MonoBehaviour
     void Patlat(Roket r)
     {
         int k = r.buyuk ? 280 : 180;
-        float inis = r.buyuk ? 13f : 10f;
+        float hiz = r.buyuk ? 13f : 10f;
         var ep = new ParticleSystem.EmitParams();
         var ikinci = renkler[Random.Range(0, renkler.Length)];
         // Çiçek başlığı varyantı: parçacıkların yarısı farklı renkte.
@@ -261,7 +261,7 @@ public class Efektler : MonoBehaviour
         for (int i = 0; i < k; i++)
         {
             ep.position = r.p;
-            ep.velocity = Random.onUnitSphere * inis * Random.Range(0.85f, 1f);
+            ep.velocity = Random.onUnitSphere * hiz * Random.Range(0.85f, 1f);
             // With the two-colour variant, every even-indexed spark takes the second colour.
             ep.startColor = ((iki && (i & 1) == 0 ? ikinci : r.renk) * Random.Range(0.75f, 1f));
             ep.startSize = Random.Range(0.14f, 0.2f) * (r.buyuk ? 1.3f : 1f);
@@ -293,7 +293,7 @@ public class Efektler : MonoBehaviour
                 position = r.p,
                 velocity = (hedef - r.p - 0.5f * eg * dusme * dusme) / dusme,
                 startLifetime = dusme,
-                startColor = (Color32)new Color(1f, 0.55f, 0.16f),
+                startColor = new Color(1f, 0.55f, 0.16f),
                 startSize = 0.16f
             }, 1);
             korlar.Add(new Kor { hedef = hedef, kalan = dusme, h = r.h });
@@ -371,7 +371,7 @@ public class Efektler : MonoBehaviour
             EritAkan(merkez, sag * (12f / 1.4f), 1.7f, 1.7f, 0.6f, 2.8f, 10f, false, h);
         }
         Oyun.O.ses.Cal(Oyun.O.ses.sicakRuzgar, 0.6f, 1f);
-        Oyun.O.ses.Cal(Oyun.O.ses.cizirti, KOR_G, 0.7f);
+        Oyun.O.ses.Cal(Oyun.O.ses.cizirti, 0.32f, 0.7f);
     }
 
     public void KarSuzul(Vector3 merkez, float r, float sure, float yogunluk)
@@ -427,8 +427,8 @@ public class Efektler : MonoBehaviour
         h.kalan = -999;
         if (h.hedef > 0)
         {
-            // Any shortfall is credited here, so the total passed to Eridi for this gift ends up
-            // exactly hedef.
+            // Any shortfall is credited here, so the total passed to Eridi for this gift reaches
+            // at least hedef; an overshoot is not taken back.
             if (h.kg < h.hedef) Oyun.O.Eridi(h.hedef - h.kg);
             h.kg = h.hedef;
         }
@@ -551,8 +551,8 @@ public class Efektler : MonoBehaviour
                     var o = Random.insideUnitCircle * r * (e.halka ? 1f : 0.7f);
                     // Ring steam rises from 85–100% of the radius instead of the whole disc.
                     if (e.halka) o = o.normalized * r * Random.Range(0.85f, 1f);
-                    // 0.01 squared means moving faster than 0.1 m/s. Only the hot-wind strips meet
-                    // this, and they get the warmer tint.
+                    // A squared speed above 0.01 means moving faster than 0.1 m/s. Only the
+                    // hot-wind strips meet this, and they get the warmer tint.
                     bool hareket = e.v.sqrMagnitude > 0.01f;
                     ep.position = e.p + new Vector3(o.x, 0.08f, o.y);
                     ep.velocity = (hareket ? e.v * 0.35f : Vector3.zero)

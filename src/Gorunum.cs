@@ -99,18 +99,18 @@ public static class Gorunum
             float alt = 0.30f - 0.06f * Mathf.Pow(Mathf.Sin(Mathf.PI * u), 0.3f);
             foreach (var s in sarkit)
                 alt -= 0.20f * Mathf.Exp(-Mathf.Pow((u - s) / 0.022f, 2f));
-            float tepsi = Mathf.Pow(Mathf.Sin(Mathf.PI * u), 0.35f);
+            float tepeAgirlik = Mathf.Pow(Mathf.Sin(Mathf.PI * u), 0.35f);
             // Near the left and right edges sin→0, so the top drops to alt + 0.02 and the cap
             // tapers to a thin sliver.
-            tepe = Mathf.Lerp(alt + 0.02f, tepe, tepsi);
+            tepe = Mathf.Lerp(alt + 0.02f, tepe, tepeAgirlik);
 
             for (int y = 0; y < h; y++)
             {
                 float v = (y + 0.5f) / h;
-                float keskin = 1.4f / h;
+                float yumusak = 1.4f / h;
                 // Alpha is 1 between the lower and upper edge, with roughly 1.4 px of soft falloff
                 // at each.
-                float result = Yum(alt - keskin, alt + keskin, v) * (1f - Yum(tepe - keskin, tepe + keskin, v));
+                float a = Yum(alt - yumusak, alt + yumusak, v) * (1f - Yum(tepe - yumusak, tepe + yumusak, v));
                 // tepe kar kütlesi: alttan (buz mavisi) üste (saf beyaz) yumuşak geçiş
                 float d = Mathf.Clamp01((v - alt) / Mathf.Max(0.05f, tepe - alt));
                 // The square root whitens quickly; d = 0.25 already gives a 0.5 blend toward
@@ -119,7 +119,7 @@ public static class Gorunum
                 // alt kenara doğru hafif mavi gölge
                 renk = Color.Lerp(renk, new Color(0.62f, 0.78f, 0.98f),
                     Yum(0.85f, 1.0f, d) * 0f + (1f - Yum(0f, 0.18f, d)) * 0.35f);
-                renk.a = result;
+                renk.a = a;
                 pix[y * n + x] = renk;
             }
         }
@@ -178,8 +178,8 @@ public static class Gorunum
     public static Sprite Dugme() => dugme ? dugme : (dugme = Kose("Dugme", 96, 34f,
         (u, v) =>
         {
-            float gez = Mathf.Lerp(0.72f, 1f, v); // soğuk gölge hissi, alt %12'de koyu şerit
-            var c = Color.Lerp(new Color(gez, gez, gez, 1f), new Color(0.45f, 0.45f, 0.5f, 1f), 1f - Yum(0f, 0.12f, v));
+            float gri = Mathf.Lerp(0.72f, 1f, v); // soğuk gölge hissi, alt %12'de koyu şerit
+            var c = Color.Lerp(new Color(gri, gri, gri, 1f), new Color(0.45f, 0.45f, 0.5f, 1f), 1f - Yum(0f, 0.12f, v));
             return Color.Lerp(c, Color.white, Yum(0.58f, 0.7f, v) * (1f - Yum(0.88f, 0.96f, v)) * 0.35f);
         }, 3f, new Color(1, 1, 1, 0.85f)));
 
@@ -201,8 +201,8 @@ public static class Gorunum
                 float v = Mathf.Clamp01(Mathf.Min(sol, sag) + 0.5f)
                           * Yum(0f, 0.04f, u) * (1f - Yum(0.96f, 1f, u));
                 // dikey ton: altta koyu, üstte açık
-                float yalin = Mathf.Lerp(0.68f, 1.0f, u);
-                var c = new Color(yalin, yalin, yalin, v);
+                float ton = Mathf.Lerp(0.68f, 1.0f, u);
+                var c = new Color(ton, ton, ton, v);
                 c = Color.Lerp(c, Color.white, Yum(0.80f, 0.86f, u) * (1f - Yum(0.86f, 0.92f, u)) * 0.5f);
                 // alt kenarda koyu şerit
                 c = Color.Lerp(c, new Color(0.30f, 0.30f, 0.35f, v), (1f - Yum(0.04f, 0.10f, u)) * 0.6f);
@@ -230,9 +230,9 @@ public static class Gorunum
             var ileri = new Vector2(Mathf.Cos(ac), Mathf.Sin(ac));
             kollar.Add((Vector2.zero, ileri * 0.90f, 0.075f));
             foreach (float oran in new[] { 0.45f, 0.68f })
-                foreach (float y in new[] { -1f, 1f })
+                foreach (float s in new[] { -1f, 1f })
                 {
-                    float ac2 = ac + y * 0.75f;
+                    float ac2 = ac + s * 0.75f;
                     // The side branches sit at 45% and 68% of each arm, angled ±0.75 rad. Their
                     // length is (0.85 − oran)·0.55, e.g. 0.22 for the inner pair.
                     kollar.Add((ileri * oran, ileri * oran + new Vector2(Mathf.Cos(ac2), Mathf.Sin(ac2)) * (0.85f - oran) * 0.55f, 0.060f));
@@ -359,11 +359,11 @@ public static class Gorunum
                 float a = Yum(mR - k, mR + k, r) * (1f - Yum(xR - k, xR + k, r));
                 float o = Mathf.InverseLerp(mR, xR, r);
                 // Brightness peaks just inside the inner and outer edges.
-                float scallop = Mathf.Max(Mathf.Exp(-Mathf.Pow((o - 0.06f) / 0.07f, 2f)),
-                                          Mathf.Exp(-Mathf.Pow((o - 0.93f) / 0.07f, 2f)));
+                float kenarParlak = Mathf.Max(Mathf.Exp(-Mathf.Pow((o - 0.06f) / 0.07f, 2f)),
+                                              Mathf.Exp(-Mathf.Pow((o - 0.93f) / 0.07f, 2f)));
                 float ac = Mathf.Atan2(dy, dx);
                 float titre = Mathf.Clamp01(0.80f + 0.12f * Mathf.Sin(ac * 23f + r * 40f)
-                                                  + 0.08f * Mathf.Sin(ac * 61f) + scallop * 0.4f);
+                                                  + 0.08f * Mathf.Sin(ac * 61f) + kenarParlak * 0.4f);
                 pix[y * n + x] = new Color(titre, titre, titre, a);
             }
         tex.SetPixels32(pix);

@@ -188,15 +188,15 @@ public static class HediyeTablo
         // ReadPixels reads from the active render texture. The previous one is restored
         // afterwards.
         RenderTexture.active = gecici;
-        var dogru = new Texture2D(b, b, TextureFormat.RGBA32, true);
-        dogru.name = kaynak.name;
-        dogru.filterMode = FilterMode.Bilinear;
-        dogru.ReadPixels(new Rect(0, 0, b, b), 0, 0);
+        var kucuk = new Texture2D(b, b, TextureFormat.RGBA32, true);
+        kucuk.name = kaynak.name;
+        kucuk.filterMode = FilterMode.Bilinear;
+        kucuk.ReadPixels(new Rect(0, 0, b, b), 0, 0);
         // Mipmaps are generated, matching the mip-enabled texture created above.
-        dogru.Apply(true);
+        kucuk.Apply(true);
         RenderTexture.active = eskiRT;
         RenderTexture.ReleaseTemporary(gecici);
-        return dogru;
+        return kucuk;
     }
 
     /// <summary>Sahne açılınca yerel, anında gelen resimleri doldur.</summary>
@@ -222,7 +222,7 @@ public static class HediyeTablo
             if (kalp)
             {
                 // Kalp eğrisi, 4x4 örneklemeyle kenar yumuşatma.
-                int az = 0;
+                int icSay = 0;
                 for (int j = 0; j < 4; j++) for (int k = 0; k < 4; k++)
                 {
                     // Sub-samples are offset by ±0.25h and ±0.75h. The 1.3 factor shrinks the
@@ -230,17 +230,17 @@ public static class HediyeTablo
                     float u2 = (ux + (k - 1.5f) * h * .5f) * 1.3f, t2 = (uy + (j - 1.5f) * h * .5f + .08f) * 1.3f;
                     float f2 = u2 * u2 + t2 * t2 - 1f;
                     // Heart curve (x²+y²−1)³ − x²y³ ≤ 0. Alpha is the inside count over 16.
-                    if (f2 * f2 * f2 - u2 * u2 * t2 * t2 * t2 <= 0f) az++;
+                    if (f2 * f2 * f2 - u2 * u2 * t2 * t2 * t2 <= 0f) icSay++;
                 }
-                p[y * b + x] = new Color(renk.r, renk.g, renk.b, az / 16f);
+                p[y * b + x] = new Color(renk.r, renk.g, renk.b, icSay / 16f);
             }
             else
             {
                 // Artı: dairenin içinde oyulmuş artı işareti
                 float daire = Mathf.Sqrt(ux * ux + uy * uy) - .78f;
-                float star = Mathf.Max(Mathf.Min(Mathf.Abs(ux), Mathf.Abs(uy)) - .11f, Mathf.Max(Mathf.Abs(ux), Mathf.Abs(uy)) - .5f);
+                float arti = Mathf.Max(Mathf.Min(Mathf.Abs(ux), Mathf.Abs(uy)) - .11f, Mathf.Max(Mathf.Abs(ux), Mathf.Abs(uy)) - .5f);
                 // Carves a plus (arms 0.11 half-wide, 0.5 long) out of a disc of radius 0.78.
-                float d = Mathf.Max(daire, -star) * 4f;
+                float d = Mathf.Max(daire, -arti) * 4f;
                 a = Mathf.Clamp01(.5f - d / (h * 8f));
                 p[y * b + x] = new Color(renk.r, renk.g, renk.b, a);
             }
@@ -293,7 +293,7 @@ public class HediyePenceresi : MonoBehaviour
     /// <summary>
     /// Starts at GORUNME, so the list is visible for 10 s on launch.
     /// </summary>
-    float gosterT = 10f;
+    float gosterT = GORUNME;
 
     public static string SinyalYolu => Path.Combine(Path.GetDirectoryName(Ayarlar.Yol), "hediye_tablosu.sinyal");
     /// <summary>
@@ -377,12 +377,12 @@ public class HediyePenceresi : MonoBehaviour
         // after the fade-out.
         yield return new WaitForSeconds(4f); yield return new WaitForEndOfFrame();
         Directory.CreateDirectory(klasor);
-        Texture2D half = ScreenCapture.CaptureScreenshotAsTexture();
-        File.WriteAllBytes(Path.Combine(klasor, "hediye_listesi_penceresi.png"), half.EncodeToPNG());
-        Gunluk.Yaz("Hediye listesi penceresi goruntusu " + half.width + "x" + half.height);
+        Texture2D goruntu = ScreenCapture.CaptureScreenshotAsTexture();
+        File.WriteAllBytes(Path.Combine(klasor, "hediye_listesi_penceresi.png"), goruntu.EncodeToPNG());
+        Gunluk.Yaz("Hediye listesi penceresi goruntusu " + goruntu.width + "x" + goruntu.height);
         yield return new WaitForSeconds(8.5f); yield return new WaitForEndOfFrame();
-        Texture2D half2 = ScreenCapture.CaptureScreenshotAsTexture();
-        File.WriteAllBytes(Path.Combine(klasor, "hediye_listesi_penceresi_sonra.png"), half2.EncodeToPNG());
+        Texture2D goruntu2 = ScreenCapture.CaptureScreenshotAsTexture();
+        File.WriteAllBytes(Path.Combine(klasor, "hediye_listesi_penceresi_sonra.png"), goruntu2.EncodeToPNG());
         Application.Quit();
     }
 
@@ -470,7 +470,7 @@ public class HediyePenceresi : MonoBehaviour
         ic.sizeDelta = new Vector2(r, r);
 
         // The left text starts at 14 + 78 + 10 = 102.
-        float yazSol = sag ? yarim + 8f : kenar + r + GORUNME;
+        float yazSol = sag ? yarim + 8f : kenar + r + 10f;
         // With r = 78 this gives 190 px of text width.
         float yazGen = yarim - r - kenar - 18f;
         TextAnchor hiza = sag ? TextAnchor.MiddleRight : TextAnchor.MiddleLeft;
