@@ -110,7 +110,7 @@ public class Efektler : MonoBehaviour
         };
 
         // Patlamalarda sırayla kullanılan kısa ömürlü ışıklar.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < flas.Length; i++)
         {
             var o = new GameObject("FisekIsik" + i);
             o.transform.SetParent(transform, false);
@@ -240,10 +240,9 @@ public class Efektler : MonoBehaviour
         var baslat = new Vector3(hedef.x + Random.Range(-1.5f, 1.5f),
                                  Mathf.Min(6f, hedef.y - 6f), hedef.z);
         float sure = Random.Range(1.0f, 1.35f);
-        float patla = sure;
         roketler.Add(new Roket
         {
-            p = baslat, v = (hedef - baslat) / sure, t = 0, patlaT = patla,
+            p = baslat, v = (hedef - baslat) / sure, t = 0, patlaT = sure,
             renk = renkler[Random.Range(0, renkler.Length)],
             kor = s.kor, buyuk = s.buyuk, h = s.h
         });
@@ -328,9 +327,7 @@ public class Efektler : MonoBehaviour
     public void Tuz(double kg, string kim)
     {
         var h = new Hesap { kim = kim, kalan = 0, hedef = kg };
-        var pist = Oyun.O.pist;
-        var bakis = Bakis;
-        var merkez = pist.KarliNokta(bakis, 2.2f);
+        var merkez = Oyun.O.pist.KarliNokta(Bakis, 2.2f);
         for (int i = 0; i < 3; i++)
         {
             tuzSira.Add((zaman + 0.55f + i * 0.55f, merkez, i, h));

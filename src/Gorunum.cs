@@ -118,7 +118,7 @@ public static class Gorunum
                 var renk = Color.Lerp(new Color(0.74f, 0.86f, 1f), Color.white, Mathf.Sqrt(d));
                 // alt kenara doğru hafif mavi gölge
                 renk = Color.Lerp(renk, new Color(0.62f, 0.78f, 0.98f),
-                    Yum(0.85f, 1.0f, d) * 0f + (1f - Yum(0f, 0.18f, d)) * 0.35f);
+                    (1f - Yum(0f, 0.18f, d)) * 0.35f);
                 renk.a = a;
                 pix[y * n + x] = renk;
             }

@@ -359,8 +359,7 @@ public class HediyePenceresi : MonoBehaviour
         Application.targetFrameRate = 20; QualitySettings.vSyncCount = 0;
         Screen.SetResolution(PG, PY, FullScreenMode.Windowed);
 
-        GameObject kam = new GameObject("Kamera");
-        var kamera = kam.AddComponent<Camera>();
+        var kamera = new GameObject("Kamera").AddComponent<Camera>();
         kamera.clearFlags = CameraClearFlags.SolidColor;
         kamera.backgroundColor = new Color(.035f, .045f, .085f);
         // An empty mask means the camera only clears the background, and the overlay canvas draws
