@@ -11,11 +11,11 @@ public static class Ag
     {
         List<Vector3> v = new List<Vector3>(), n = new List<Vector3>();
         List<Vector2> uv = new List<Vector2>(); List<int> t = new List<int>();
-        Vector3 y = boy * 0.5f;
+        Vector3 yari = boy * 0.5f;
         // Bevel is capped at 90% of the smallest half extent so the inner box ic stays positive.
         // For example, boy (1, 0.2, 1) with pah 0.5 gives pah 0.09 and ic (0.41, 0.01, 0.41).
-        pah = Mathf.Min(pah, Mathf.Min(y.x, Mathf.Min(y.y, y.z)) * 0.9f);
-        Vector3 ic = y - Vector3.one * pah;
+        pah = Mathf.Min(pah, Mathf.Min(yari.x, Mathf.Min(yari.y, yari.z)) * 0.9f);
+        Vector3 ic = yari - Vector3.one * pah;
         Vector3[] yonler = { Vector3.right, Vector3.left, Vector3.up, Vector3.down, Vector3.forward, Vector3.back };
         foreach (Vector3 nV in yonler)
         {
@@ -23,7 +23,7 @@ public static class Ag
             // with a parallel axis gives a zero vector.
             Vector3 a = Mathf.Abs(nV.y) > 0.5f ? Vector3.right : Vector3.up;
             Vector3 b = Vector3.Cross(nV, a);
-            Vector3 m = Vector3.Scale(nV, y);
+            Vector3 m = Vector3.Scale(nV, yari);
             float da = Mathf.Abs(Vector3.Dot(ic, a)), db = Mathf.Abs(Vector3.Dot(ic, b));
             int baslangic = v.Count;
             Vector3[] kose = { m - a * da - b * db, m + a * da - b * db, m + a * da + b * db, m - a * da + b * db };
@@ -80,11 +80,11 @@ public static class Ag
             // Uses the central difference of the neighbours, and a one-sided difference at both
             // ends. The normal is the tangent turned clockwise, so profile order decides which
             // side faces out.
-            Vector2 y = (profil[Mathf.Min(h - 1, i + 1)] - profil[Mathf.Max(0, i - 1)]).normalized;
-            normal[i] = new Vector2(y.y, -y.x);
+            Vector2 teget = (profil[Mathf.Min(h - 1, i + 1)] - profil[Mathf.Max(0, i - 1)]).normalized;
+            normal[i] = new Vector2(teget.y, -teget.x);
         }
-        float toplam = 0f; float[] agirlik = new float[h];
-        for (int i = 1; i < h; i++) { toplam += Vector2.Distance(profil[i], profil[i - 1]); agirlik[i] = toplam; }
+        float toplam = 0f; float[] yayUzunluk = new float[h];
+        for (int i = 1; i < h; i++) { toplam += Vector2.Distance(profil[i], profil[i - 1]); yayUzunluk[i] = toplam; }
         // Makes bolum + 1 rings. The seam ring is duplicated so U runs from 0 to 1 without
         // wrapping.
         for (int s = 0; s <= bolum; s++)
@@ -97,7 +97,7 @@ public static class Ag
                 n.Add(new Vector3(normal[i].x * C, normal[i].y, normal[i].x * Si).normalized);
                 // V is the normalised arc length along the profile. The 0.0001 floor avoids
                 // dividing by zero when all points coincide.
-                uv.Add(new Vector2((float)s / bolum, agirlik[i] / Mathf.Max(0.0001f, toplam)));
+                uv.Add(new Vector2((float)s / bolum, yayUzunluk[i] / Mathf.Max(0.0001f, toplam)));
             }
         }
         for (int s = 0; s < bolum; s++)
@@ -134,13 +134,13 @@ public static class Ag
         for (int i = 0; i <= b1; i++)
         {
             float u = (float)i / b1 * Mathf.PI * 2f;
-            Vector3 y = new Vector3(Mathf.Cos(u), 0, Mathf.Sin(u));
+            Vector3 yon = new Vector3(Mathf.Cos(u), 0, Mathf.Sin(u));
             for (int j = 0; j <= b2; j++)
             {
                 float a = (float)j / b2 * Mathf.PI * 2f;
-                // y and up are orthogonal unit vectors, so nr is already unit length.
-                Vector3 nr = y * Mathf.Cos(a) + Vector3.up * Mathf.Sin(a);
-                v.Add(y * R + nr * r); n.Add(nr); uv.Add(new Vector2((float)i / b1, (float)j / b2));
+                // yon and up are orthogonal unit vectors, so nr is already unit length.
+                Vector3 nr = yon * Mathf.Cos(a) + Vector3.up * Mathf.Sin(a);
+                v.Add(yon * R + nr * r); n.Add(nr); uv.Add(new Vector2((float)i / b1, (float)j / b2));
             }
         }
         for (int i = 0; i < b1; i++) for (int j = 0; j < b2; j++)

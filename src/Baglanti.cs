@@ -181,7 +181,7 @@ public class Baglanti : MonoBehaviour
 
         // A code with a malformed shape is dropped and the demo path runs. The hint stays in
         // KodMesaji.
-        if (Kod.Length > 0 && !SunucuBaglanti.KodBicimiGecerli(Kod, out var biciHata))
+        if (Kod.Length > 0 && !SunucuBaglanti.KodBicimiGecerli(Kod, out _))
         {
             KodMesaji = "Kar Küreme oyun kodu KR- ile başlar (ör. KR-ABCD-1234).";
             Kod = "";                       // boş kod → demo
@@ -373,8 +373,8 @@ public class Baglanti : MonoBehaviour
                 kapanis.Enqueue(kodc);
 
                 if (kodc == 4001) break;                 // geçersiz/süresi dolmuş kod → kapat
-                // Task.Delay throws when cancelled, and that ends the wait early. Code 4002 always
-                // waits 30 seconds and does not grow the backoff.
+                // Task.Delay throws when cancelled, and that ends the wait early. Code 4002 waits
+                // a fixed 30 seconds instead of the backoff; the backoff still doubles afterwards.
                 try { await Task.Delay(kodc == 4002 ? 30_000 : bekle, tok); } catch { }   // başka cihaz açtıysa 30 sn, değilse artan bekleme
                 bekle = Math.Min(bekle * 2, 15000);
             }

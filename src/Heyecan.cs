@@ -121,7 +121,7 @@ public class Heyecan : MonoBehaviour
         flas.raycastTarget = false;
         Doldur(flas.rectTransform);
         flas.color = new Color(1f, 1f, 1f, 0f);
-        float panelBas = ui.SolAlt * 1920f + 24f;
+        float panelBas = ui.SolAlt * H + 24f;
         kutYazi = YaziKur("Kutlama", canvasRT, panelBas + 96f, 54, Color.white);
         kutGrup = kutYazi.gameObject.AddComponent<CanvasGroup>();
         kutGrup.alpha = 0f;
@@ -183,8 +183,8 @@ public class Heyecan : MonoBehaviour
         }
         // Integer division: 0–15 likes give 1 heart, 16–23 give 2, and 24 or more give 3. At most
         // 8 hearts are live at once.
-        int num = Mathf.Clamp(adet / 8, 1, 3);
-        for (int i = 0; i < num; i++)
+        int kalpSayi = Mathf.Clamp(adet / 8, 1, 3);
+        for (int i = 0; i < kalpSayi; i++)
         {
             if (kalpler.Count >= 8)
             {
@@ -212,7 +212,7 @@ public class Heyecan : MonoBehaviour
             {
                 r = r,
                 t = -i * 0.18f,
-                x0 = Random.Range(0.72f, 0.78f) * 1080f,
+                x0 = Random.Range(0.72f, 0.78f) * W,
                 faz = Random.value * 6.28f,
                 boy = Random.Range(38f, 54f)
             });
@@ -235,14 +235,14 @@ public class Heyecan : MonoBehaviour
             }
             else
             {
-                float num = kalp.t / 1.8f;
+                float ilerleme = kalp.t / 1.8f;
                 RectTransform rectTransform = kalp.r.rectTransform;
-                rectTransform.sizeDelta = new Vector2(kalp.boy, kalp.boy) * Mathf.Lerp(0.6f, 1f, Mathf.Clamp01(num * 4f));
-                rectTransform.anchoredPosition = new Vector2(kalp.x0 + Mathf.Sin(kalp.faz + kalp.t * 4f) * 14f, -(1152f - num * 300f));
+                rectTransform.sizeDelta = new Vector2(kalp.boy, kalp.boy) * Mathf.Lerp(0.6f, 1f, Mathf.Clamp01(ilerleme * 4f));
+                rectTransform.anchoredPosition = new Vector2(kalp.x0 + Mathf.Sin(kalp.faz + kalp.t * 4f) * 14f, -(1152f - ilerleme * 300f));
                 // Fades in over the first sixth of its life and out over the last third, peaking
                 // at 0.9.
-                kalp.r.color = new Color(1f, 0.85f, 0.9f, Mathf.Clamp01(num * 6f) * Mathf.Clamp01((1f - num) * 3f) * 0.9f);
-                if (num >= 1f)
+                kalp.r.color = new Color(1f, 0.85f, 0.9f, Mathf.Clamp01(ilerleme * 6f) * Mathf.Clamp01((1f - ilerleme) * 3f) * 0.9f);
+                if (ilerleme >= 1f)
                 {
                     kalp.r.enabled = false;
                     bosKalp.Push(kalp.r);
@@ -287,8 +287,8 @@ public class Heyecan : MonoBehaviour
         }
         // Converts screen pixels to canvas units by the canvas's own scale factor. The clamp keeps
         // the 720-unit crack from centring too near the screen edges.
-        float num = ui.tuval.scaleFactor;
-        catlakYer = new Vector2(Mathf.Clamp(ekran.x / num, 200f, 880f), Mathf.Clamp(ekran.y / num, 460.8f, 1152f));
+        float olcek = ui.tuval.scaleFactor;
+        catlakYer = new Vector2(Mathf.Clamp(ekran.x / olcek, 200f, 880f), Mathf.Clamp(ekran.y / olcek, 460.8f, 1152f));
         catlakT = 0f;
         catlakIm.rectTransform.localRotation = Quaternion.Euler(0f, 0f, Random.Range(0f, 360f));
         Flas(new Color(0.45f, 0.65f, 1f), Az ? 0.12f : 0.2f);
@@ -299,16 +299,16 @@ public class Heyecan : MonoBehaviour
         if (catlakT >= 0f && catlakIm)
         {
             catlakT += udt;
-            float num = Mathf.Clamp01(catlakT / 0.12f);
+            float buyume = Mathf.Clamp01(catlakT / 0.12f);
             // Ease-out: the scale grows from 0.35 to 1 within 0.12 s.
-            num = 1f - (1f - num) * (1f - num);
+            buyume = 1f - (1f - buyume) * (1f - buyume);
             // Fully opaque until 0.5 s, then fades to 0 at 1.1 s. The shake decays from 9 units to
             // 0 by 0.4 s.
             float a = (catlakT < 0.5f) ? 1f : Mathf.Clamp01((1.1f - catlakT) / 0.6f);
             float d = (catlakT < 0.4f) ? ((1f - catlakT / 0.4f) * 9f) : 0f;
             RectTransform rectTransform = catlakIm.rectTransform;
             rectTransform.anchoredPosition = catlakYer + new Vector2(Mathf.Sin(catlakT * 90f) * d, Mathf.Cos(catlakT * 77f) * d * 0.6f);
-            rectTransform.localScale = Vector3.one * Mathf.Lerp(0.35f, 1f, num);
+            rectTransform.localScale = Vector3.one * Mathf.Lerp(0.35f, 1f, buyume);
             catlakIm.color = new Color(0.55f, 0.78f, 1f, a * (Az ? 0.7f : 1f));
             if (catlakT >= 1.1f)
             {
@@ -362,19 +362,19 @@ public class Heyecan : MonoBehaviour
         // Effects run on unscaled time, capped at 0.05 s, so they keep normal speed during slow
         // motion and don't jump after a hitch. While capturing, a fixed 1/captureFramerate step
         // keeps them in step with recorded frames.
-        float num = ((Time.captureFramerate > 0) ? (1f / Time.captureFramerate) : Mathf.Min(Time.unscaledDeltaTime, 0.05f));
+        float udt = ((Time.captureFramerate > 0) ? (1f / Time.captureFramerate) : Mathf.Min(Time.unscaledDeltaTime, 0.05f));
         float dt = Time.deltaTime;
-        AgirCekim(num);
+        AgirCekim(udt);
         if (O.Oynaniyor || O.zorlaSur)
         {
             KomboKare(dt);
             SeritKare();
             YuzdeKare();
         }
-        Ekran(num);
-        NazarKare(num);
-        KalpKare(num);
-        UcanKare(num);
+        Ekran(udt);
+        NazarKare(udt);
+        KalpKare(udt);
+        UcanKare(udt);
     }
 
 	private void AgirCekim(float udt)
@@ -382,13 +382,13 @@ public class Heyecan : MonoBehaviour
         if (!(agirT <= 0f))
         {
             agirT -= udt;
-            bool flag = O.menu && O.menu.Acik;
-            if (!flag)
+            bool menuAcik = O.menu && O.menu.Acik;
+            if (!menuAcik)
             {
                 // timeScale is left untouched while the menu is open.
                 Time.timeScale = ((agirT > 0f) ? 0.35f : 1f);
             }
-            if (agirT <= 0f && !flag)
+            if (agirT <= 0f && !menuAcik)
             {
                 Time.timeScale = 1f;
             }
@@ -430,23 +430,23 @@ public class Heyecan : MonoBehaviour
             return;
         }
         Vector3 oyuncu = O.oyuncu;
-        Vector3 to = Quaternion.Euler(0f, O.yon, 0f) * Vector3.forward;
+        Vector3 ileri = Quaternion.Euler(0f, O.yon, 0f) * Vector3.forward;
         // A new strip starts whenever the heading turns more than 25° from the strip's heading. It
         // only counts if a border is within 3 units behind the player.
         if (!seritVar || Mathf.Abs(Mathf.DeltaAngle(O.yon, seritYon)) > 25f)
         {
-            float num2 = Bordur(oyuncu, -to);
+            float num2 = Bordur(oyuncu, -ileri);
             seritVar = num2 < 3f;
             seritBas = oyuncu;
             seritYon = O.yon;
         }
         else
         {
-            float num3 = Bordur(oyuncu, to);
-            float num4 = Vector3.Dot(oyuncu - seritBas, Quaternion.Euler(0f, seritYon, 0f) * Vector3.forward);
+            float onUzaklik = Bordur(oyuncu, ileri);
+            float katedilen = Vector3.Dot(oyuncu - seritBas, Quaternion.Euler(0f, seritYon, 0f) * Vector3.forward);
             // Completes once a border is under 2.7 units ahead and at least 8 units were covered
             // along the starting heading. Clearing seritVar allows one banner per strip.
-            if (num3 < 2.7f && num4 > 8f)
+            if (onUzaklik < 2.7f && katedilen > 8f)
             {
                 seritVar = false;
                 Kutlama("ŞERİT!", new Color(0.6f, 0.95f, 1f), 1.8f);
@@ -463,7 +463,7 @@ public class Heyecan : MonoBehaviour
 
 	private void YuzdeKare()
     {
-        float num = O.pist.Oran;
+        float oran = O.pist.Oran;
         // The baseline is dropped while refilling or during CigSuruyor, so those changes never
         // count as cleared area.
         if (O.YenidenDoluyor || O.pist.CigSuruyor)
@@ -473,14 +473,14 @@ public class Heyecan : MonoBehaviour
         }
         if (katmanBas < 0f)
         {
-            katmanBas = num;
+            katmanBas = oran;
             katmanAdim = 0;
             return;
         }
         // The baseline only ever rises. Below 0.2 no percentage banners are shown.
-        if (num > katmanBas)
+        if (oran > katmanBas)
         {
-            katmanBas = num;
+            katmanBas = oran;
         }
         if (katmanBas < 0.2f)
         {
@@ -488,13 +488,13 @@ public class Heyecan : MonoBehaviour
         }
         // Cleared quarters of the stage's peak coverage. With katmanBas 0.8 and Oran 0.6: (1 −
         // 0.75) × 4 = 1, so "%25". The +0.001 keeps an exact step from flooring one short.
-        int num2 = Mathf.FloorToInt((1f - num / katmanBas) * 4f + 0.001f);
+        int adim = Mathf.FloorToInt((1f - oran / katmanBas) * 4f + 0.001f);
         // Only steps 1–3 are announced here, each once, because katmanAdim only rises. The full
         // clear comes through KatmanBitti.
-        if (num2 > katmanAdim && num2 <= 3)
+        if (adim > katmanAdim && adim <= 3)
         {
-            katmanAdim = num2;
-            Kutlama("%" + (num2 * 25).ToString() + " TEMİZ!", new Color(0.55f, 1f, 0.6f), 1.8f);
+            katmanAdim = adim;
+            Kutlama("%" + (adim * 25).ToString() + " TEMİZ!", new Color(0.55f, 1f, 0.6f), 1.8f);
             KonfetiAt(Az ? 20 : 70);
             O.ses.Cal(O.ses.zil, 0.4f, 1.5f);
         }
@@ -505,11 +505,11 @@ public class Heyecan : MonoBehaviour
         if (kenarT > 0f)
         {
             kenarT -= udt;
-            float num = Mathf.Clamp01(kenarT / kenarSure);
-            num = num * num * (Az ? 0.35f : 0.5f);
-            Color color = kenarRenk;
-            color.a = num;
-            kenar.color = color;
+            float alfa = Mathf.Clamp01(kenarT / kenarSure);
+            alfa = alfa * alfa * (Az ? 0.35f : 0.5f);
+            Color renk = kenarRenk;
+            renk.a = alfa;
+            kenar.color = renk;
         }
         else if (kenar.color.a > 0f)
         {
@@ -518,9 +518,9 @@ public class Heyecan : MonoBehaviour
         if (flasT > 0f)
         {
             flasT -= udt;
-            Color color2 = flasRenk;
-            color2.a *= Mathf.Clamp01(flasT / 0.5f);
-            flas.color = color2;
+            Color renk = flasRenk;
+            renk.a *= Mathf.Clamp01(flasT / 0.5f);
+            flas.color = renk;
         }
         else if (flas.color.a > 0f)
         {
@@ -532,8 +532,8 @@ public class Heyecan : MonoBehaviour
             // Fades out over the last 0.4 s. The fade-in term only matters for durations above
             // about 2.875 s: at 2.6, (3 − 2.6) × 8 = 3.2, which clamps to 1.
             kutGrup.alpha = Mathf.Clamp01(kutT / 0.4f) * Mathf.Clamp01((3f - kutT) * 8f);
-            float num2 = Mathf.MoveTowards(kutYazi.rectTransform.localScale.x, 1f, udt * 2.5f);
-            kutYazi.rectTransform.localScale = new Vector3(num2, num2, 1f);
+            float olcek = Mathf.MoveTowards(kutYazi.rectTransform.localScale.x, 1f, udt * 2.5f);
+            kutYazi.rectTransform.localScale = new Vector3(olcek, olcek, 1f);
         }
         else
         {
@@ -541,8 +541,8 @@ public class Heyecan : MonoBehaviour
         }
         // Speed lines need a speed boost, speed above 1.5 and a closed menu. Reduced-effects mode
         // keeps their target at 0.
-        bool flag = O.itici.hizKalan > 0f && O.hizBuyukluk > 1.5f && (O.menu == null || !O.menu.Acik);
-        float num3 = ((flag && !Az) ? 0.2f : 0f);
+        bool hizli = O.itici.hizKalan > 0f && O.hizBuyukluk > 1.5f && (O.menu == null || !O.menu.Acik);
+        float num3 = ((hizli && !Az) ? 0.2f : 0f);
         cizgiA = Mathf.MoveTowards(cizgiA, num3, udt * 2.5f);
         cizgi.color = new Color(1f, 1f, 1f, cizgiA);
         if (cizgiA > 0.01f)
@@ -553,15 +553,15 @@ public class Heyecan : MonoBehaviour
         }
         // Widens to 1.07 during boosts and narrows to 0.94 near the countdown. The narrowing runs
         // at 0.08/s, so 1 → 0.94 takes 0.75 s.
-        O.sahne.GenisCarpan = Mathf.MoveTowards(O.sahne.GenisCarpan, flag ? 1.07f : ((!O.SayimYakin) ? 1f : 0.94f), udt * ((!O.SayimYakin) ? 0.25f : 0.08f));
+        O.sahne.GenisCarpan = Mathf.MoveTowards(O.sahne.GenisCarpan, hizli ? 1.07f : ((!O.SayimYakin) ? 1f : 0.94f), udt * ((!O.SayimYakin) ? 0.25f : 0.08f));
     }
 
 	private void KonfetiKur()
     {
-        GameObject gameObject = new GameObject("Konfeti");
-        gameObject.transform.SetParent(O.sahne.kam.transform, false);
-        gameObject.layer = 1;
-        konfeti = gameObject.AddComponent<ParticleSystem>();
+        GameObject go = new GameObject("Konfeti");
+        go.transform.SetParent(O.sahne.kam.transform, false);
+        go.layer = 1;
+        konfeti = go.AddComponent<ParticleSystem>();
         konfeti.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
         ParticleSystem.MainModule main = konfeti.main;
         main.loop = true;
@@ -597,11 +597,11 @@ public class Heyecan : MonoBehaviour
             new GradientAlphaKey(0f, 1f)
         });
         colorOverLifetime.color = gradient;
-        ParticleSystemRenderer component = gameObject.GetComponent<ParticleSystemRenderer>();
-        component.sharedMaterial = Malzeme.Parca(Dokular.Leke(16, 1f, "Konfeti"), Color.white, false, 0f, 0.15f);
-        component.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
-        component.receiveShadows = false;
-        component.maxParticleSize = 0.05f;
+        ParticleSystemRenderer gorsel = go.GetComponent<ParticleSystemRenderer>();
+        gorsel.sharedMaterial = Malzeme.Parca(Dokular.Leke(16, 1f, "Konfeti"), Color.white, false, 0f, 0.15f);
+        gorsel.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
+        gorsel.receiveShadows = false;
+        gorsel.maxParticleSize = 0.05f;
         konfeti.Play();
     }
 
@@ -617,23 +617,23 @@ public class Heyecan : MonoBehaviour
 
 	private void KonfetiAt(int adet)
     {
-        Transform transform = O.sahne.kam.transform;
+        Transform kam = O.sahne.kam.transform;
         ParticleSystem.EmitParams emitParams;
         emitParams = default(ParticleSystem.EmitParams);
         for (int i = 0; i < adet; i++)
         {
             // Even indices spawn on the left and odd on the right. Velocity x has the opposite
             // sign, so pieces fly inward.
-            float num = (float)((i & 1) == 0 ? -1 : 1);
+            float taraf = (i & 1) == 0 ? -1 : 1;
             // Camera-local offset 2.2–3.2 units ahead, converted to world space so it follows the
             // camera.
-            Vector3 position = new Vector3(num * 1.25f, Random.Range(0.2f, 0.9f), Random.Range(2.2f, 3.2f));
-            emitParams.position = transform.TransformPoint(position);
-            emitParams.velocity = transform.TransformDirection(new Vector3(-num * Random.Range(0.4f, 1.6f), Random.Range(1f, 2.6f), Random.Range(-0.3f, 0.3f)));
+            Vector3 position = new Vector3(taraf * 1.25f, Random.Range(0.2f, 0.9f), Random.Range(2.2f, 3.2f));
+            emitParams.position = kam.TransformPoint(position);
+            emitParams.velocity = kam.TransformDirection(new Vector3(-taraf * Random.Range(0.4f, 1.6f), Random.Range(1f, 2.6f), Random.Range(-0.3f, 0.3f)));
             emitParams.startColor = konfetiRenk[Random.Range(0, konfetiRenk.Length)];
             emitParams.startSize = Random.Range(0.018f, 0.032f);
             emitParams.startLifetime = Random.Range(1.6f, 2.4f);
-            emitParams.rotation = (float)Random.Range(0, 360);
+            emitParams.rotation = Random.Range(0, 360);
             konfeti.Emit(emitParams, 1);
         }
     }
@@ -646,50 +646,50 @@ public class Heyecan : MonoBehaviour
             Destroy(ucanlar[0].r.gameObject);
             ucanlar.RemoveAt(0);
         }
-        RectTransform rectTransform = (RectTransform)ui.tuval.transform;
-        Image image = new GameObject("Ucan").AddComponent<Image>();
-        image.transform.SetParent(rectTransform, false);
-        image.raycastTarget = false;
-        image.sprite = ArayuzResim.Daire();
-        image.color = new Color(1f, 0.82f, 0.3f);
-        RectTransform rectTransform2 = image.rectTransform;
-        rectTransform2.anchorMax = (rectTransform2.anchorMin = new Vector2(0f, 1f));
-        rectTransform2.pivot = new Vector2(0.5f, 0.5f);
-        rectTransform2.sizeDelta = new Vector2(96f, 96f);
-        Image image2 = new GameObject("Daire").AddComponent<Image>();
-        image2.transform.SetParent(rectTransform2, false);
-        image2.raycastTarget = false;
-        image2.sprite = ArayuzResim.Daire();
-        int num = 0;
+        RectTransform canvasRT = (RectTransform)ui.tuval.transform;
+        Image cerceve = new GameObject("Ucan").AddComponent<Image>();
+        cerceve.transform.SetParent(canvasRT, false);
+        cerceve.raycastTarget = false;
+        cerceve.sprite = ArayuzResim.Daire();
+        cerceve.color = new Color(1f, 0.82f, 0.3f);
+        RectTransform ucanRT = cerceve.rectTransform;
+        ucanRT.anchorMax = (ucanRT.anchorMin = new Vector2(0f, 1f));
+        ucanRT.pivot = new Vector2(0.5f, 0.5f);
+        ucanRT.sizeDelta = new Vector2(96f, 96f);
+        Image daire = new GameObject("Daire").AddComponent<Image>();
+        daire.transform.SetParent(ucanRT, false);
+        daire.raycastTarget = false;
+        daire.sprite = ArayuzResim.Daire();
+        int ozet = 0;
         foreach (char c in kim)
         {
-            num = num * 31 + c;
+            ozet = ozet * 31 + c;
         }
         // The name hash may overflow and wrap negative, so the sign bit is masked off before %
         // 360. The same name always gets the same hue.
-        image2.color = Color.HSVToRGB((num & int.MaxValue) % 360 / 360f, 0.55f, 0.78f);
-        RectTransform rectTransform3 = image2.rectTransform;
-        rectTransform3.anchorMin = Vector2.zero;
-        rectTransform3.anchorMax = Vector2.one;
-        rectTransform3.offsetMin = new Vector2(6f, 6f);
-        rectTransform3.offsetMax = new Vector2(-6f, -6f);
+        daire.color = Color.HSVToRGB((ozet & int.MaxValue) % 360 / 360f, 0.55f, 0.78f);
+        RectTransform daireRT = daire.rectTransform;
+        daireRT.anchorMin = Vector2.zero;
+        daireRT.anchorMax = Vector2.one;
+        daireRT.offsetMin = new Vector2(6f, 6f);
+        daireRT.offsetMax = new Vector2(-6f, -6f);
         // The mask clips the downloaded picture to the inner circle.
-        image2.gameObject.AddComponent<Mask>().showMaskGraphic = true;
-        Text text = new GameObject("Harf").AddComponent<Text>();
-        text.transform.SetParent(rectTransform3, false);
-        text.font = ui.YaziTipiAl;
-        text.fontSize = 44;
-        text.fontStyle = Arayuz.Stil;
-        text.alignment = TextAnchor.MiddleCenter;
-        text.color = Color.white;
+        daire.gameObject.AddComponent<Mask>().showMaskGraphic = true;
+        Text harf = new GameObject("Harf").AddComponent<Text>();
+        harf.transform.SetParent(daireRT, false);
+        harf.font = ui.YaziTipiAl;
+        harf.fontSize = 44;
+        harf.fontStyle = Arayuz.Stil;
+        harf.alignment = TextAnchor.MiddleCenter;
+        harf.color = Color.white;
         // The initial shows until the picture arrives and covers it.
-        text.text = kim.Substring(0, 1).ToUpperInvariant();
-        text.raycastTarget = false;
-        Doldur(text.rectTransform);
+        harf.text = kim.Substring(0, 1).ToUpperInvariant();
+        harf.raycastTarget = false;
+        Doldur(harf.rectTransform);
         if (!string.IsNullOrEmpty(resim))
         {
             RawImage ri = new GameObject("Resim").AddComponent<RawImage>();
-            ri.transform.SetParent(rectTransform3, false);
+            ri.transform.SetParent(daireRT, false);
             ri.raycastTarget = false;
             Doldur(ri.rectTransform);
             ri.enabled = false;
@@ -704,15 +704,15 @@ public class Heyecan : MonoBehaviour
                 }
             }));
         }
-        Vector2 vector = new Vector2(890.4f, -902.4f);
-        rectTransform2.anchoredPosition = vector;
+        Vector2 bas = new Vector2(890.4f, -902.4f);
+        ucanRT.anchoredPosition = bas;
         ucanlar.Add(new Heyecan.Ucan
         {
-            r = rectTransform2,
-            daire = image2,
-            harf = text,
+            r = ucanRT,
+            daire = daire,
+            harf = harf,
             t = 0f,
-            bas = vector
+            bas = bas
         });
     }
 
@@ -723,16 +723,16 @@ public class Heyecan : MonoBehaviour
         {
             Heyecan.Ucan ucan = ucanlar[i];
             ucan.t += udt;
-            float num = Mathf.Clamp01(ucan.t / 0.75f);
-            float t = num * num * (3f - 2f * num);
+            float ilerleme = Mathf.Clamp01(ucan.t / 0.75f);
+            float t = ilerleme * ilerleme * (3f - 2f * ilerleme);
             // The counter centre is read every frame, so a moving counter is still hit.
             Vector2 a = (ucan.bas + sayacMerkez) * 0.5f + new Vector2(0f, 120f);
             // Quadratic Bézier built from nested lerps. The control point is the midpoint raised
             // 120 units, so the avatar arcs upward on its way to the counter.
             Vector2 anchoredPosition = Vector2.Lerp(Vector2.Lerp(ucan.bas, a, t), Vector2.Lerp(a, sayacMerkez, t), t);
             ucan.r.anchoredPosition = anchoredPosition;
-            float num2 = Mathf.Lerp(1f, 0.45f, t) * ((ucan.t < 0.12f) ? Mathf.Lerp(0.3f, 1f, ucan.t / 0.12f) : 1f);
-            ucan.r.localScale = new Vector3(num2, num2, 1f);
+            float olcek = Mathf.Lerp(1f, 0.45f, t) * ((ucan.t < 0.12f) ? Mathf.Lerp(0.3f, 1f, ucan.t / 0.12f) : 1f);
+            ucan.r.localScale = new Vector3(olcek, olcek, 1f);
             // The avatar arrives at 0.75 s and rests on the counter until 0.95 s, then is
             // destroyed.
             if (ucan.t > 0.95f)
@@ -749,66 +749,66 @@ public class Heyecan : MonoBehaviour
 
 	private static Sprite KenarSprite()
     {
-        int num = 64;
-        Texture2D texture2D = new Texture2D(num, num, TextureFormat.RGBA32, false);
-        texture2D.wrapMode = TextureWrapMode.Clamp;
-        texture2D.filterMode = FilterMode.Bilinear;
-        texture2D.name = "KenarParlama";
-        Color32[] array = new Color32[num * num];
-        for (int i = 0; i < num; i++)
+        int n = 64;
+        Texture2D doku = new Texture2D(n, n, TextureFormat.RGBA32, false);
+        doku.wrapMode = TextureWrapMode.Clamp;
+        doku.filterMode = FilterMode.Bilinear;
+        doku.name = "KenarParlama";
+        Color32[] pikseller = new Color32[n * n];
+        for (int i = 0; i < n; i++)
         {
-            for (int j = 0; j < num; j++)
+            for (int j = 0; j < n; j++)
             {
                 // Normalised distance to the nearest left/right edge. The vertical distance below
                 // is scaled by 1.0125, and alpha falls to 0 at 0.05 with a squared falloff.
-                float num2 = Mathf.Min((float)j + 0.5f, (float)num - (float)j - 0.5f) / (float)num;
-                float num3 = Mathf.Min((float)i + 0.5f, (float)num - (float)i - 0.5f) / (float)num;
-                float num4 = Mathf.Min(num2, num3 * 0.5625f * 1.8f);
-                float num5 = Mathf.Clamp01(1f - num4 / 0.05f);
-                num5 *= num5;
-                array[i * num + j] = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, (byte)(num5 * 255f));
+                float yatay = Mathf.Min(j + 0.5f, (float)n - j - 0.5f) / n;
+                float dikey = Mathf.Min(i + 0.5f, (float)n - i - 0.5f) / n;
+                float uzaklik = Mathf.Min(yatay, dikey * 0.5625f * 1.8f);
+                float alfa = Mathf.Clamp01(1f - uzaklik / 0.05f);
+                alfa *= alfa;
+                pikseller[i * n + j] = new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, (byte)(alfa * 255f));
             }
         }
-        texture2D.SetPixels32(array);
-        texture2D.Apply();
-        return Sprite.Create(texture2D, new Rect(0f, 0f, (float)num, (float)num), new Vector2(0.5f, 0.5f));
+        doku.SetPixels32(pikseller);
+        doku.Apply();
+        return Sprite.Create(doku, new Rect(0f, 0f, n, n), new Vector2(0.5f, 0.5f));
     }
 
 	private static Texture2D HizDokusu(int n)
     {
-        Texture2D texture2D = new Texture2D(n, n, TextureFormat.RGBA32, false);
-        texture2D.wrapMode = TextureWrapMode.Clamp;
-        texture2D.filterMode = FilterMode.Bilinear;
-        texture2D.name = "HizCizgileri";
-        Color32[] array = new Color32[n * n];
+        Texture2D doku = new Texture2D(n, n, TextureFormat.RGBA32, false);
+        doku.wrapMode = TextureWrapMode.Clamp;
+        doku.filterMode = FilterMode.Bilinear;
+        doku.name = "HizCizgileri";
+        Color32[] pikseller = new Color32[n * n];
         // Fixed seed, so the texture is identical every run.
         System.Random random = new System.Random(3);
-        float[] array2 = new float[160];
-        for (int i = 0; i < array2.Length; i++)
+        float[] cizgiGuc = new float[160];
+        for (int i = 0; i < cizgiGuc.Length; i++)
         {
             // About 14% of the 160 angular sectors get a line of strength 0.5–1.
-            array2[i] = ((random.NextDouble() < 0.14) ? (0.5f + 0.5f * (float)random.NextDouble()) : 0f);
+            cizgiGuc[i] = ((random.NextDouble() < 0.14) ? (0.5f + 0.5f * (float)random.NextDouble()) : 0f);
         }
         for (int j = 0; j < n; j++)
         {
             for (int k = 0; k < n; k++)
             {
-                float num = ((float)k + 0.5f) / (float)n * 2f - 1f;
-                float num2 = ((float)j + 0.5f) / (float)n * 2f - 1f;
-                float num3 = Mathf.Sqrt(num * num + num2 * num2);
-                float f = (Mathf.Atan2(num2, num) / 6.2831855f + 0.5f) * (float)array2.Length;
+                float x = (k + 0.5f) / n * 2f - 1f;
+                float y = (j + 0.5f) / n * 2f - 1f;
+                float r = Mathf.Sqrt(x * x + y * y);
+                float f = (Mathf.Atan2(y, x) / 6.2831855f + 0.5f) * cizgiGuc.Length;
                 // Atan2 can give exactly π, which would index 160, so the index is clamped.
-                int num4 = Mathf.Clamp((int)f, 0, array2.Length - 1);
-                float num5 = Mathf.Abs(f - (float)num4 - 0.5f) * 2f;
+                int dilim = Mathf.Clamp((int)f, 0, cizgiGuc.Length - 1);
+                float sapma = Mathf.Abs(f - dilim - 0.5f) * 2f;
                 // Lines are zero inside radius 0.93 and full from 1.13, so they show only toward
                 // the edges and corners.
-                float num6 = ((array2[num4] > 0f) ? (Mathf.Clamp01(1f - num5 * 3.2f) * array2[num4]) : 0f) * Mathf.Clamp01((num3 - 0.93f) / 0.2f);
-                array[j * n + k] = new Color32(235, 245, byte.MaxValue, (byte)(Mathf.Clamp01(num6) * 255f));
+                float alfa = ((cizgiGuc[dilim] > 0f) ? (Mathf.Clamp01(1f - sapma * 3.2f) * cizgiGuc[dilim]) : 0f) * Mathf.Clamp01((r - 0.93f) / 0.2f);
+                pikseller[j * n + k] = new Color32(235, 245, byte.MaxValue, (byte)(Mathf.Clamp01(alfa) * 255f));
             }
         }
-        texture2D.SetPixels32(array);
-        texture2D.Apply();
-        return texture2D;
+        doku.SetPixels32(pikseller);
+        doku.Apply();
+        return doku;
     }
 
 	/// <summary>
