@@ -548,8 +548,7 @@ public class Baglanti : MonoBehaviour
                     var d = o as Dictionary<string, object>;
                     if (d != null)
                     {
-                        var isim = MiniJson.Metin(d, "hediye");
-                        sunucuEsleme.Add((isim, MiniJson.Metin(d, "hediyeId"), MiniJson.Metin(d, "aksiyon")));
+                        sunucuEsleme.Add((MiniJson.Metin(d, "hediye"), MiniJson.Metin(d, "hediyeId"), MiniJson.Metin(d, "aksiyon")));
                     }
                 }
             }

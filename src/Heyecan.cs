@@ -435,8 +435,7 @@ public class Heyecan : MonoBehaviour
         // only counts if a border is within 3 units behind the player.
         if (!seritVar || Mathf.Abs(Mathf.DeltaAngle(O.yon, seritYon)) > 25f)
         {
-            float num2 = Bordur(oyuncu, -ileri);
-            seritVar = num2 < 3f;
+            seritVar = Bordur(oyuncu, -ileri) < 3f;
             seritBas = oyuncu;
             seritYon = O.yon;
         }
@@ -542,8 +541,7 @@ public class Heyecan : MonoBehaviour
         // Speed lines need a speed boost, speed above 1.5 and a closed menu. Reduced-effects mode
         // keeps their target at 0.
         bool hizli = O.itici.hizKalan > 0f && O.hizBuyukluk > 1.5f && (O.menu == null || !O.menu.Acik);
-        float num3 = ((hizli && !Az) ? 0.2f : 0f);
-        cizgiA = Mathf.MoveTowards(cizgiA, num3, udt * 2.5f);
+        cizgiA = Mathf.MoveTowards(cizgiA, (hizli && !Az) ? 0.2f : 0f, udt * 2.5f);
         cizgi.color = new Color(1f, 1f, 1f, cizgiA);
         if (cizgiA > 0.01f)
         {
@@ -627,8 +625,7 @@ public class Heyecan : MonoBehaviour
             float taraf = (i & 1) == 0 ? -1 : 1;
             // Camera-local offset 2.2–3.2 units ahead, converted to world space so it follows the
             // camera.
-            Vector3 position = new Vector3(taraf * 1.25f, Random.Range(0.2f, 0.9f), Random.Range(2.2f, 3.2f));
-            emitParams.position = kam.TransformPoint(position);
+            emitParams.position = kam.TransformPoint(new Vector3(taraf * 1.25f, Random.Range(0.2f, 0.9f), Random.Range(2.2f, 3.2f)));
             emitParams.velocity = kam.TransformDirection(new Vector3(-taraf * Random.Range(0.4f, 1.6f), Random.Range(1f, 2.6f), Random.Range(-0.3f, 0.3f)));
             emitParams.startColor = konfetiRenk[Random.Range(0, konfetiRenk.Length)];
             emitParams.startSize = Random.Range(0.018f, 0.032f);
@@ -729,8 +726,7 @@ public class Heyecan : MonoBehaviour
             Vector2 a = (ucan.bas + sayacMerkez) * 0.5f + new Vector2(0f, 120f);
             // Quadratic Bézier built from nested lerps. The control point is the midpoint raised
             // 120 units, so the avatar arcs upward on its way to the counter.
-            Vector2 anchoredPosition = Vector2.Lerp(Vector2.Lerp(ucan.bas, a, t), Vector2.Lerp(a, sayacMerkez, t), t);
-            ucan.r.anchoredPosition = anchoredPosition;
+            ucan.r.anchoredPosition = Vector2.Lerp(Vector2.Lerp(ucan.bas, a, t), Vector2.Lerp(a, sayacMerkez, t), t);
             float olcek = Mathf.Lerp(1f, 0.45f, t) * ((ucan.t < 0.12f) ? Mathf.Lerp(0.3f, 1f, ucan.t / 0.12f) : 1f);
             ucan.r.localScale = new Vector3(olcek, olcek, 1f);
             // The avatar arrives at 0.75 s and rests on the counter until 0.95 s, then is
