@@ -61,7 +61,7 @@ public class Itici : MonoBehaviour
             case Alet.Oyuncak: return 0.20f;
             case Alet.Kurek: return 0.36f;
             case Alet.Itici: return 0.8f;
-            default: return ARKA;
+            default: return 0.3f;
         }
     }
 
@@ -308,9 +308,9 @@ public class Itici : MonoBehaviour
         int adim = 1;
         if (oncekiVar)
         {
-            Vector3 ux = Merkez + ileri * onPay - sag * genislik / 2f;
-            Vector3 ex = Merkez + ileri * onPay + sag * genislik / 2f;
-            float mesafe = Mathf.Max(Vector3.Distance(ux, onSol), Vector3.Distance(ex, onSag));
+            Vector3 ucSol = Merkez + ileri * onPay - sag * genislik / 2f;
+            Vector3 ucSag = Merkez + ileri * onPay + sag * genislik / 2f;
+            float mesafe = Mathf.Max(Vector3.Distance(ucSol, onSol), Vector3.Distance(ucSag, onSag));
             // Each sub-step moves the blade at most 3 cm, counted from the farther of the two tip
             // corners. A 0.3 m move gives 10 steps. A 1 m move would need 34, so it is clamped to
             // 24 steps of about 4.2 cm each.
@@ -331,28 +331,28 @@ public class Itici : MonoBehaviour
             Vector3 kUc = aOyuncu + aIleri * ARKA;
             float yarim = genislik / 2f;
             // The corridor is never wider than the blade. For Itici, 0.8/2 = 0.4 against a half
-            // width of 0.75, giving 0.4. Blowers fall to ARKA, giving 0.15.
-            float kContact = Mathf.Min(yarim, KoridorGen(ham) / 2f);
+            // width of 0.75, giving 0.4. Blowers fall to 0.3, giving 0.15.
+            float kYari = Mathf.Min(yarim, KoridorGen(ham) / 2f);
             Vector3 uSol = aUc - aSag * yarim, uSag = aUc + aSag * yarim;
-            Vector3 aSol = aArka - aSag * yarim, aSag_ = aArka + aSag * yarim;
+            Vector3 arkaSol = aArka - aSag * yarim, arkaSag = aArka + aSag * yarim;
             int o = 0;
-            nokta[o++] = Xz(uSol); nokta[o++] = Xz(uSag); nokta[o++] = Xz(aSol); nokta[o++] = Xz(aSag_);
+            nokta[o++] = Xz(uSol); nokta[o++] = Xz(uSag); nokta[o++] = Xz(arkaSol); nokta[o++] = Xz(arkaSag);
             // After the first step, the previous blade corners join the current ones, so the shape
             // covers the strip swept between steps and leaves no unscraped line.
             if (oncekiVar) { nokta[o++] = Xz(onSol); nokta[o++] = Xz(onSag); nokta[o++] = Xz(arSol); nokta[o++] = Xz(arSag); }
             toplam += pist.Siyir(nokta, o, Xz(aIleri));
             // Koridor: aletin ucundan oyuncunun önüne uzanan dar yol
-            Vector3 kuSol = aUc - aSag * kContact;
-            Vector3 kuSag = aUc + aSag * kContact;
-            Vector3 kaSol = kUc - aSag * kContact;
-            Vector3 kaSag = kUc + aSag * kContact;
+            Vector3 kuSol = aUc - aSag * kYari;
+            Vector3 kuSag = aUc + aSag * kYari;
+            Vector3 kaSol = kUc - aSag * kYari;
+            Vector3 kaSag = kUc + aSag * kYari;
             o = 0;
             nokta[o++] = Xz(kuSol); nokta[o++] = Xz(kuSag); nokta[o++] = Xz(kaSol); nokta[o++] = Xz(kaSag);
             if (oncekiVar) { nokta[o++] = Xz(kOnSol); nokta[o++] = Xz(kOnSag); nokta[o++] = Xz(kArSol); nokta[o++] = Xz(kArSag); }
             toplam += pist.Siyir(nokta, o, Xz(aIleri));
             // These corners are the last sub-step's, so the next step and the next frame bridge
             // from here.
-            onSol = uSol; onSag = uSag; arSol = aSol; arSag = aSag_; kOnSol = kuSol; kOnSag = kuSag; kArSol = kaSol; kArSag = kaSag;
+            onSol = uSol; onSag = uSag; arSol = arkaSol; arSag = arkaSag; kOnSol = kuSol; kOnSag = kuSag; kArSol = kaSol; kArSag = kaSag;
             oncekiVar = true;
         }
         // Alet büyürken yeni genişleyen alan bir kez bütünüyle sıyrılır
@@ -400,10 +400,10 @@ public class Itici : MonoBehaviour
             float dTaban = Mathf.Max(pist.DerinlikAt(Merkez.x + ileri.x * 0.75f, Merkez.z + ileri.z * 0.75f),
                 Mathf.Max(pist.DerinlikAt(SolUc.x + ileri.x * 0.75f + sag.x * 0.15f, SolUc.z + ileri.z * 0.75f + sag.z * 0.15f),
                           pist.DerinlikAt(SagUc.x + ileri.x * 0.75f - sag.x * 0.15f, SagUc.z + ileri.z * 0.75f - sag.z * 0.15f)));
-            float oKok = ham switch { Alet.Oyuncak => 0.05f, Alet.Kurek => 0.10f, _ => 0.14f };
+            float ustTaban = ham switch { Alet.Oyuncak => 0.05f, Alet.Kurek => 0.10f, _ => 0.14f };
             // The upper limit grows with load. For Kurek at load 0.5 it is 0.10 + 0.09 × 0.5 =
             // 0.145. The lower limit of 0.03 is always below the upper limit.
-            float pstYuk = Mathf.Clamp(0.2f * dTaban + 0.03f + 0.12f * onYuk, 0.03f, oKok + (ham == Alet.Oyuncak ? 0.03f : 0.09f) * onYuk);
+            float pstYuk = Mathf.Clamp(0.2f * dTaban + 0.03f + 0.12f * onYuk, 0.03f, ustTaban + (ham == Alet.Oyuncak ? 0.03f : 0.09f) * onYuk);
             pist.Biriktir(merkez2, ileri2, sag2,
                           0.06f, 0.06f + Mathf.Min(0.7f, 0.25f + gen * 0.3f), gen / 2 + 0.05f, Mathf.Min(0.35f, gen * 0.3f), 1.3f,
                           dTaban, pstYuk, (long)(toplam * 0.8f));
@@ -413,9 +413,9 @@ public class Itici : MonoBehaviour
             {
                 Vector3 dis = taraf < 0 ? SolUc : SagUc;
                 // sag2.y holds the z part, because Xz maps z into y.
-                float sekil = pist.DerinlikAt(dis.x + sag2.x * taraf * 0.6f, dis.z + sag2.y * taraf * 0.6f);
+                float yanDerinlik = pist.DerinlikAt(dis.x + sag2.x * taraf * 0.6f, dis.z + sag2.y * taraf * 0.6f);
                 // Deeper snow already at the side pushes the arm further out.
-                Vector2 konum = merkez2 + sag2 * taraf * (gen / 2 + sekil / 1.1f + 0.36f);
+                Vector2 konum = merkez2 + sag2 * taraf * (gen / 2 + yanDerinlik / 1.1f + 0.36f);
                 float kolDerinlik = pist.DerinlikAt(konum.x + ileri2.x * 0.3f, konum.y + ileri2.y * 0.3f);
                 float ustYuk = Mathf.Clamp(0.25f * kolDerinlik + 0.02f, 0.02f, 0.13f);
                 pist.Biriktir(konum, ileri2, sag2,
@@ -446,17 +446,17 @@ public class Itici : MonoBehaviour
     private void Pof(Vector3 ileri, Vector3 sag, Alet a)
     {
         pofOldu = true;
-        float sid = onYuk;
+        float devrilen = onYuk;
         onYuk = 0;
         float yog = Ayarlar.V.efekt == "Az" ? 0.4f : 1f;
-        Vector3 ura = Merkez + ileri * (OnPay(a) + 0.25f);
+        Vector3 uc = Merkez + ileri * (OnPay(a) + 0.25f);
         var e = new ParticleSystem.EmitParams();
         // At load 0.5 with normal effects this is 35 dust particles and 14 clumps.
-        int tozSay = Mathf.RoundToInt(70 * sid * yog);
-        int bitlli = Mathf.RoundToInt(28 * sid * yog);
+        int tozSay = Mathf.RoundToInt(70 * devrilen * yog);
+        int topakSay = Mathf.RoundToInt(28 * devrilen * yog);
         for (int i = 0; i < tozSay; i++)
         {
-            e.position = ura + sag * Random.Range(-0.5f, 0.5f) * genislik
+            e.position = uc + sag * Random.Range(-0.5f, 0.5f) * genislik
                 + Vector3.up * Random.Range(0.05f, 0.3f);
             e.velocity = ileri * Random.Range(0.3f, 1.2f) + Vector3.up * Random.Range(0.3f, 1.1f)
                 + sag * Random.Range(-0.8f, 0.8f);
@@ -464,9 +464,9 @@ public class Itici : MonoBehaviour
             e.startLifetime = Random.Range(0.6f, 1.2f);
             toz.Emit(e, 1);
         }
-        for (int i = 0; i < bitlli; i++)
+        for (int i = 0; i < topakSay; i++)
         {
-            e.position = ura + sag * Random.Range(-0.5f, 0.5f) * genislik
+            e.position = uc + sag * Random.Range(-0.5f, 0.5f) * genislik
                 + Vector3.up * Random.Range(0.1f, 0.3f);
             e.velocity = ileri * Random.Range(0.2f, 0.8f) + Vector3.up * Random.Range(0.4f, 1.2f)
                 + sag * Random.Range(-0.5f, 0.5f);
@@ -510,7 +510,7 @@ public class Itici : MonoBehaviour
         DuvarTopak(yogunluk, ileri, sag);
 
         float onPay = OnPay(a);
-        Vector3 ura = Merkez + ileri * onPay;
+        Vector3 uc = Merkez + ileri * onPay;
 
         if (a == Alet.Ufleyici || a == Alet.Altin)
         {
@@ -519,18 +519,19 @@ public class Itici : MonoBehaviour
             Vector3 kaynak = m.anim.TransformPoint(AletModel.OLUK_UC + AletModel.OLUK_YON * 0.05f);
             Vector3 yon = m.anim.TransformDirection(AletModel.OLUK_YON);
             Vector3 yatay = Vector3.Cross(Vector3.up, yon).normalized;
-            bool var3 = hacim > 0f; // kar yoksa jet durur
-            // With no snow the jet still idles at 70 per second, at three quarters of the speed.
-            jetB += var3 ? yogunluk * 520f + dt * 70f : 0;
+            bool karVar = hacim > 0f; // kar yoksa jet durur
+            // The 70 per second is added only with snow. With none, particles still owed in jetB
+            // leave at three quarters of the speed.
+            jetB += karVar ? yogunluk * 520f + dt * 70f : 0;
             int n = 0;
             // At most 80 particles per frame; the excess stays in jetB for later frames.
             while (jetB >= 1f && n++ < 80)
             {
                 jetB -= 1;
                 e.position = kaynak + Random.insideUnitSphere * 0.035f;
-                float hız = Random.Range(7.5f, 10.5f) * (a == Alet.Altin ? 1.1f : 1) * (var3 ? 1 : 0.75f);
-                Vector3 yön = yon + yatay * Random.Range(-0.12f, 0.12f) + Vector3.up * Random.Range(0.25f, 0.55f);
-                e.velocity = yön.normalized * hız + ileri * hiz * 0.8f;
+                float parcaHiz = Random.Range(7.5f, 10.5f) * (a == Alet.Altin ? 1.1f : 1) * (karVar ? 1 : 0.75f);
+                Vector3 parcaYon = yon + yatay * Random.Range(-0.12f, 0.12f) + Vector3.up * Random.Range(0.25f, 0.55f);
+                e.velocity = parcaYon.normalized * parcaHiz + ileri * hiz * 0.8f;
                 e.startSize = Random.Range(0.025f, 0.065f); e.startLifetime = Random.Range(1f, 1.5f);
                 e.rotation = Random.Range(0, 360);
                 e.startColor = a == Alet.Altin && Random.value < 0.25f ? new Color(1f, 0.92f, 0.7f) : Color.white;
@@ -564,15 +565,15 @@ public class Itici : MonoBehaviour
         // Aletin türüne göre savurma gücü
         float burguF = a == Alet.Itici ? 1f : a == Alet.Kurek ? 0.8f : 0.5f;
         topakB += yogunluk * 260f * burguF;
-        int ben = 0;
-        while (topakB >= 1f && ben++ < 40)
+        int sayac = 0;
+        while (topakB >= 1f && sayac++ < 40)
         {
             topakB -= 1;
             // Bir kısmı kenarlardan yana, kalanı önden savrulur
             bool kanat = Random.value < 0.45f;
             float taraf = Random.value < 0.5f ? -1 : 1;
             float konum = kanat ? taraf * genislik * 0.5f : Random.Range(-0.5f, 0.5f) * genislik;
-            e.position = ura + sag * konum + ileri * Random.Range(0.02f, 0.14f) + Vector3.up * Random.Range(0.05f, 0.3f);
+            e.position = uc + sag * konum + ileri * Random.Range(0.02f, 0.14f) + Vector3.up * Random.Range(0.05f, 0.3f);
             Vector3 v = ileri * (hiz * Random.Range(0.8f, 1.3f) + Random.Range(0.2f, 0.9f)) + Vector3.up * Random.Range(0.5f, 1.7f);
             if (kanat) v += sag * taraf * Random.Range(0.8f, 2.2f);
             e.velocity = v;
@@ -585,12 +586,12 @@ public class Itici : MonoBehaviour
 
         // Önde biriken yük kenarlardan taşar
         tasmaB += yogunluk * 150 * burguF * onYuk * (Ayarlar.V.efekt == "Az" ? 0.4f : 1);
-        ben = 0;
-        while (tasmaB >= 1f && ben++ < 20)
+        sayac = 0;
+        while (tasmaB >= 1f && sayac++ < 20)
         {
             tasmaB -= 1;
             float taraf = Random.value < 0.5f ? -1 : 1;
-            e.position = ura + sag * taraf * (genislik * 0.5f + Random.Range(0f, 0.08f))
+            e.position = uc + sag * taraf * (genislik * 0.5f + Random.Range(0f, 0.08f))
                        + ileri * Random.Range(0f, 0.15f) + Vector3.up * Random.Range(0.12f, 0.32f);
             e.velocity = sag * taraf * Random.Range(0.5f, 1.4f) + ileri * (hiz * 0.9f) + Vector3.up * Random.Range(0.2f, 0.8f);
             e.startSize = Random.Range(0.04f, 0.085f);
@@ -601,14 +602,14 @@ public class Itici : MonoBehaviour
         }
         // Toz savrulması
         tozB += yogunluk * 520 * burguF;
-        ben = 0;
-        while (tozB >= 1f && ben++ < 60)
+        sayac = 0;
+        while (tozB >= 1f && sayac++ < 60)
         {
             tozB -= 1;
             bool kanat = Random.value < 0.5f;
             float taraf = Random.value < 0.5f ? -1 : 1;
             float yatay = kanat ? taraf * genislik * 0.5f : Random.Range(-0.5f, 0.5f) * genislik;
-            e.position = ura + sag * yatay + ileri * Random.Range(0f, 0.2f) + Vector3.up * Random.Range(0.05f, 0.4f);
+            e.position = uc + sag * yatay + ileri * Random.Range(0f, 0.2f) + Vector3.up * Random.Range(0.05f, 0.4f);
             Vector3 v = ileri * (hiz * Random.Range(0.6f, 1.2f) + Random.Range(0.1f, 0.6f))
                       + Vector3.up * Random.Range(0.3f, 1.2f) + Random.insideUnitSphere * 0.35f;
             if (kanat) v += sag * taraf * Random.Range(0.5f, 1.6f);
@@ -631,10 +632,10 @@ public class Itici : MonoBehaviour
             duvarB -= 1;
             float taraf = Random.value < 0.5f ? -1 : 1;
             Vector3 u = Merkez + sag * taraf * (genislik * 0.5f + Random.Range(0.05f, 0.3f)) - ileri * Random.Range(0.1f, 0.9f);
-            float hiçden = Oyun.O.pist.DerinlikAt(u.x, u.z);
+            float derinlik = Oyun.O.pist.DerinlikAt(u.x, u.z);
             // Spots shallower than 0.06 spawn nothing but still use up a unit and a loop turn.
-            if (hiçden < 0.06f) continue;
-            e.position = new Vector3(u.x, hiçden * Random.Range(0.75f, 1f), u.z);
+            if (derinlik < 0.06f) continue;
+            e.position = new Vector3(u.x, derinlik * Random.Range(0.75f, 1f), u.z);
             e.velocity = -sag * taraf * Random.Range(0.2f, 0.7f) + Vector3.up * Random.Range(0f, 0.5f);
             e.startSize = Random.Range(0.02f, 0.05f);
             e.startLifetime = Random.Range(0.5f, 0.8f);

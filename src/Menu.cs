@@ -74,7 +74,7 @@ public class Menu : MonoBehaviour
             (RectTransform)Dugme(ana, "OYUN KODU", 885, () => Goster(kodP)).transform.parent,
             (RectTransform)Dugme(ana, "HEDİYE LİSTESİ PENCERESİ", 885, () => HediyePenceresi.Ac(), 640f, 112f, 44).transform.parent,
             (RectTransform)Dugme(ana, "EMEĞİ GEÇENLER", 950, () => Goster(emek)).transform.parent,
-            (RectTransform)Dugme(ana, "ÇIKIŞ", W, () => Cikis()).transform.parent,
+            (RectTransform)Dugme(ana, "ÇIKIŞ", 1080, () => Cikis()).transform.parent,
         };
 
         //Ayarlar
@@ -153,7 +153,7 @@ public class Menu : MonoBehaviour
         tRozet = Dugme(oynanisP, "", 890, () => { Ayarlar.V.zaferRozeti = !Ayarlar.V.zaferRozeti; Ayarlar.Kaydet(); Yenile(); }, 760, 80, 36);
         // Resets the victory count to 0 and the round to 1.
         Dugme(oynanisP, "ZAFER SAYACINI SIFIRLA", 980, () => { Ayarlar.V.zafer = 0; Ayarlar.V.tur = 1; Ayarlar.Kaydet(); Yenile(); }, 760, 80, 34);
-        Dugme(oynanisP, "GERİ", W, () => Goster(ayar), 420, 86, 44);
+        Dugme(oynanisP, "GERİ", 1080, () => Goster(ayar), 420, 86, 44);
 
         //Ses seçenekleri
         sesP = Panel("Ses");

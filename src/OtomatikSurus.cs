@@ -38,20 +38,20 @@ public class OtomatikSurus
 
     private void Kur()
     {
-        const float yolY = 16f;
-        const float merR = 16f;
-        Harita.Sokak batiUcu = Harita.Sokaklar[0];
-        float yari = batiUcu.Yari;
-        float ikinciDugun = Harita.Sokaklar[1].merkez;
-        float ucuncuDugun = Harita.Sokaklar[2].merkez;
-        bolge.Add(new Bolge { ad = "Cadde bati ucu", r = Rect.MinMaxRect(batiUcu.bas, -yari, ikinciDugun, yari), xBoyu = true });
-        bolge.Add(new Bolge { ad = "Cadde bati",     r = Rect.MinMaxRect(ikinciDugun, -yari, -yolY, yari), xBoyu = true });
-        bolge.Add(new Bolge { ad = "Cadde dogu",     r = Rect.MinMaxRect(yolY, -yari, ucuncuDugun, yari), xBoyu = true });
-        bolge.Add(new Bolge { ad = "Cadde dogu ucu", r = Rect.MinMaxRect(ucuncuDugun, -yari, batiUcu.son, yari), xBoyu = true });
-        bolge.Add(new Bolge { ad = "Meydan kuzey", r = Rect.MinMaxRect(-yolY, yari, yolY, merR), xBoyu = true });
-        bolge.Add(new Bolge { ad = "Meydan guney", r = Rect.MinMaxRect(-yolY, -merR, yolY, -yari), xBoyu = true });
-        bolge.Add(new Bolge { ad = "Meydan bati",  r = Rect.MinMaxRect(-yolY, -yari, 0f, yari), xBoyu = true, agac = -1 });
-        bolge.Add(new Bolge { ad = "Meydan dogu",  r = Rect.MinMaxRect(0f, -yari, yolY, yari), xBoyu = true, agac = 1 });
+        const float meydanX = Harita.MEYDAN;
+        const float merR = Harita.MEYDAN;
+        Harita.Sokak cadde = Harita.Sokaklar[0];
+        float yari = cadde.Yari;
+        float batiSokakX = Harita.Sokaklar[1].merkez;
+        float doguSokakX = Harita.Sokaklar[2].merkez;
+        bolge.Add(new Bolge { ad = "Cadde bati ucu", r = Rect.MinMaxRect(cadde.bas, -yari, batiSokakX, yari), xBoyu = true });
+        bolge.Add(new Bolge { ad = "Cadde bati",     r = Rect.MinMaxRect(batiSokakX, -yari, -meydanX, yari), xBoyu = true });
+        bolge.Add(new Bolge { ad = "Cadde dogu",     r = Rect.MinMaxRect(meydanX, -yari, doguSokakX, yari), xBoyu = true });
+        bolge.Add(new Bolge { ad = "Cadde dogu ucu", r = Rect.MinMaxRect(doguSokakX, -yari, cadde.son, yari), xBoyu = true });
+        bolge.Add(new Bolge { ad = "Meydan kuzey", r = Rect.MinMaxRect(-meydanX, yari, meydanX, merR), xBoyu = true });
+        bolge.Add(new Bolge { ad = "Meydan guney", r = Rect.MinMaxRect(-meydanX, -merR, meydanX, -yari), xBoyu = true });
+        bolge.Add(new Bolge { ad = "Meydan bati",  r = Rect.MinMaxRect(-meydanX, -yari, 0f, yari), xBoyu = true, agac = -1 });
+        bolge.Add(new Bolge { ad = "Meydan dogu",  r = Rect.MinMaxRect(0f, -yari, meydanX, yari), xBoyu = true, agac = 1 });
         foreach (int i in new[] { 1, 2, 3 })
         {
             Harita.Sokak sk = Harita.Sokaklar[i];
@@ -84,13 +84,13 @@ public class OtomatikSurus
     /// The grid is 150 cells of 1 unit covering -75 to 75 on both axes. These constants must agree
     /// with N and the resolution above.
     /// </summary>
-    private Vector2 HucreMerkez(int i, int j) => new Vector2(-75f + (i + 0.5f) * 1f, -75f + (j + 0.5f) * 1f);
+    private Vector2 HucreMerkez(int i, int j) => new Vector2(-Harita.YARI + (i + 0.5f) * 1f, -Harita.YARI + (j + 0.5f) * 1f);
     private bool Hucre(Vector2 p, out int i, out int j)
     {
         // For example, x = -74.3 gives i = 0, and x = 75 gives i = 150, which lies outside the
         // grid.
-        i = Mathf.FloorToInt((p.x + 75f) / 1f);
-        j = Mathf.FloorToInt((p.y + 75f) / 1f);
+        i = Mathf.FloorToInt((p.x + Harita.YARI) / 1f);
+        j = Mathf.FloorToInt((p.y + Harita.YARI) / 1f);
         return i >= 0 && j >= 0 && i < N && j < N;
     }
     private bool Serbest(Vector2 p) => Hucre(p, out int i, out int j) && serbest[j * N + i];
@@ -201,10 +201,10 @@ public class OtomatikSurus
         if (acilis)
         {
             float d = Mathf.DeltaAngle(O.yon, acilisYon);
-            float sol = Mathf.Clamp01(rampa * 3.75f);
+            float giris = Mathf.Clamp01(rampa * 3.75f);
             // The turn is 4 times the error per second, capped at 150 deg/s, and eased in over the
             // first 0.4 s of the ramp.
-            donus = Mathf.Sign(d) * Mathf.Min(Mathf.Abs(d) * 4f * dt, 150f * dt) * sol * sol * (3f - 2f * sol);
+            donus = Mathf.Sign(d) * Mathf.Min(Mathf.Abs(d) * 4f * dt, 150f * dt) * giris * giris * (3f - 2f * giris);
             // The ramp is capped at 0.3 so forward input eases in again after the turn.
             if (Mathf.Abs(d) < 12f) { acilis = false; rampa = Mathf.Min(rampa, 0.3f); }
             return;
@@ -272,10 +272,10 @@ public class OtomatikSurus
 
     private float Puan(int b)
     {
-        const float dogu = 0.04f;
+        const float enAzDolu = 0.04f;
         float kar = BolgeKar(b, out float dolu);
         // Zones where fewer than 4% of samples hold paint score zero.
-        if (dolu < dogu) return 0f;
+        if (dolu < enAzDolu) return 0f;
         float uzak = Vector2.Distance(P, bolge[b].r.center);
         // For example, depth 0.2, fill 0.5 and distance 45 give 0.2 * 0.9 / 2 = 0.09. A
         // blacklisted zone keeps 5% of its score.
@@ -356,19 +356,19 @@ public class OtomatikSurus
         float adim = g * 0.85f;
         float yay = 0.3f + g / 2f;
         float cizgi = (bl.xBoyu ? r.yMin : r.xMin) + yay;
-        float ikinci = (bl.xBoyu ? r.yMax : r.xMax) - yay;
+        float sonCizgi = (bl.xBoyu ? r.yMax : r.xMax) - yay;
         float baslangic = bl.xBoyu ? r.xMin : r.yMin;
         float bitis = bl.xBoyu ? r.xMax : r.yMax;
         List<float> cizgiler = new List<float>();
-        for (float c = cizgi; c <= ikinci + 0.001f; c += adim) cizgiler.Add(c);
+        for (float c = cizgi; c <= sonCizgi + 0.001f; c += adim) cizgiler.Add(c);
         // Adds a final lane at the far edge unless the last one already lies within 0.15 of it.
-        if (cizgiler.Count == 0 || cizgiler[cizgiler.Count - 1] < ikinci - 0.15f) cizgiler.Add(ikinci);
+        if (cizgiler.Count == 0 || cizgiler[cizgiler.Count - 1] < sonCizgi - 0.15f) cizgiler.Add(sonCizgi);
         Vector2 simdiki = P;
-        float simdik = bl.xBoyu ? simdiki.y : simdiki.x;
-        float simdike = bl.xBoyu ? simdiki.x : simdiki.y;
+        float simdiEnine = bl.xBoyu ? simdiki.y : simdiki.x;
+        float simdiBoyuna = bl.xBoyu ? simdiki.x : simdiki.y;
         // Sweeping starts from the edge nearer the player.
-        if (Mathf.Abs(simdik - ikinci) < Mathf.Abs(simdik - cizgi)) cizgiler.Reverse();
-        bool ilkBitis = Mathf.Abs(simdike - baslangic) <= Mathf.Abs(simdike - bitis);
+        if (Mathf.Abs(simdiEnine - sonCizgi) < Mathf.Abs(simdiEnine - cizgi)) cizgiler.Reverse();
+        bool bastanBitise = Mathf.Abs(simdiBoyuna - baslangic) <= Mathf.Abs(simdiBoyuna - bitis);
         foreach (float c in cizgiler)
         {
             float a = baslangic;
@@ -397,11 +397,11 @@ public class OtomatikSurus
             u1 += yon * acikA;
             u2 -= yon * acikY;
             if (Vector2.Dot(u2 - u1, yon) < 2f) continue;
-            var cift = ilkBitis ? (u1, u2) : (u2, u1);
+            var cift = bastanBitise ? (u1, u2) : (u2, u1);
             if (SeritteKarVar(cift.Item1, cift.Item2, g)) serit.Add(cift);
             // Direction alternates for a serpentine sweep. It also flips for lanes dropped for
             // having no paint, but not for those too short.
-            ilkBitis = !ilkBitis;
+            bastanBitise = !bastanBitise;
         }
         if (devam && serit.Count > 0)
         {
@@ -484,8 +484,8 @@ public class OtomatikSurus
     private void YolKare(float dt, ref Vector2 istek, ref float donus)
     {
         Vector2 son = yol[yol.Count - 1];
-        float ones = Vector2.Distance(P, son);
-        if (ones < 2f)
+        float sonaUzak = Vector2.Distance(P, son);
+        if (sonaUzak < 2f)
         {
             kip = Kip.Serit;
             ilerT = 0f;
@@ -502,7 +502,7 @@ public class OtomatikSurus
         {
             // When stuck on a path, it starts the lane if within 5 units of the end. Otherwise it
             // rebuilds the path once, then gives up.
-            if (ones < 5f)
+            if (sonaUzak < 5f)
             {
                 kip = Kip.Serit;
                 ilerT = 0f;
@@ -661,10 +661,10 @@ public class OtomatikSurus
                     // A diagonal step is allowed only when both orthogonal neighbours are free, so
                     // the path never cuts the corner of a blocked cell.
                     if (di != 0 && dj != 0 && !(serbest[cj * N + ni] && serbest[nj * N + ci])) continue;
-                    float y = gMal[c] + (di != 0 && dj != 0 ? 1.414f : 1f);
-                    if (durumA[n] == 1 && y >= gMal[n]) continue;
-                    gMal[n] = y;
-                    fMal[n] = y + Sezgi(n, son0);
+                    float yeniG = gMal[c] + (di != 0 && dj != 0 ? 1.414f : 1f);
+                    if (durumA[n] == 1 && yeniG >= gMal[n]) continue;
+                    gMal[n] = yeniG;
+                    fMal[n] = yeniG + Sezgi(n, son0);
                     once[n] = c;
                     if (durumA[n] != 1) { durumA[n] = 1; acikL.Add(n); }
                 }
