@@ -242,10 +242,9 @@ public class Itici : MonoBehaviour
         else if (hizKalan < 0f) { hizKalan += dt; if (hizKalan >= 0f) { hizKalan = 0f; Oyun.O.Olay("Yavaşlatma bitti"); } }
 
         Alet ham = Aktif;
-        float hedef = HedefGenislik;
         // The width moves 8 m/s toward its target, so 0.6 to 1.5 takes about 0.11 s. During that
         // time the block below runs every frame.
-        genislik = Mathf.MoveTowards(genislik, hedef, dt * 8f);
+        genislik = Mathf.MoveTowards(genislik, HedefGenislik, dt * 8f);
 
         gecisOldu = false;
         // A new swap starts only after the previous one ends. A change during a swap just replaces
@@ -509,8 +508,7 @@ public class Itici : MonoBehaviour
         // Kenarlardaki kar duvarından topaklar kopar
         DuvarTopak(yogunluk, ileri, sag);
 
-        float onPay = OnPay(a);
-        Vector3 uc = Merkez + ileri * onPay;
+        Vector3 uc = Merkez + ileri * OnPay(a);
 
         if (a == Alet.Ufleyici || a == Alet.Altin)
         {
