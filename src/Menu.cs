@@ -21,7 +21,7 @@ public class Menu : MonoBehaviour
     InputField kodGiris;
     Text kodDurum, kodSurum;
     Font yazi;
-    Text btnBasla, tKamera, tSusler, tKar, tFps, tListe, tWin, tKontrol, tHassas, tSallanti, tEfekt, tYayin, tOto, tIsik, tTablo, tSayim, tRozet;
+    Text btnBasla, tKamera, tSusler, tKar, tFps, tDuzen, tWin, tKontrol, tHassas, tSallanti, tEfekt, tYayin, tOto, tIsik, tTablo, tSayim, tRozet;
     GameObject btnYeniden;
     RectTransform[] anaDugmeler;
     Slider sGenel, sOrtam, sMuzik, sEfekt, sSpiker;
@@ -109,7 +109,7 @@ public class Menu : MonoBehaviour
             Ayarlar.V.fpsSiniri = Ayarlar.V.fpsSiniri == 30 ? 60 : 30;
             Ayarlar.FpsUygula(); Ayarlar.Kaydet(); Yenile();
         }, 680, 72, 36);
-        tListe = Dugme(ayar, "", 958, () =>
+        tDuzen = Dugme(ayar, "", 958, () =>
         {
             Ayarlar.V.ekranDuzeni = Ayarlar.V.ekranDuzeni == "Ayrıntılı" ? "Sade" : "Ayrıntılı";
             yenidenKurGerekli = true;
@@ -500,7 +500,7 @@ public class Menu : MonoBehaviour
         tSusler.text = "Yılbaşı süsleri: " + (a.yilbasiSusleri ? "AÇIK" : "KAPALI");
         tKar.text = "Başlangıç karı: " + Arayuz.Kg(a.baslangicKarKg);
         tFps.text = "FPS sınırı: " + (a.fpsSiniri == 30 ? "30" : "60");
-        tListe.text = "Ekran düzeni: " + (a.ekranDuzeni == "Ayrıntılı" ? "AYRINTILI" : "SADE");
+        tDuzen.text = "Ekran düzeni: " + (a.ekranDuzeni == "Ayrıntılı" ? "AYRINTILI" : "SADE");
         tWin.text = "WIN hedefi: " + a.winHedef;
         tKontrol.text = "Kontrol: " + (a.kontrol == "Klavye" ? "KLAVYE (W/A/S/D + fare)" : "FARE (sol tık ileri)");
         float[] seviyeler = { 0.06f, 0.09f, 0.12f, 0.16f, 0.22f };
